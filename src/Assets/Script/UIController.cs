@@ -1232,7 +1232,7 @@ public class UIController : MonoBehaviour
 	}
 
 	//HPバーを変区
-	public void SetHpBar (int no)
+	public void SetHpBar (int no = 0)
 	{
 		float v = (float)Data.sd.hp / (float)Data.sd.maxhp;
 		if (no == 0) {

@@ -813,7 +813,7 @@ public class Data : MonoBehaviour
             }
     }
 
-    public static IEnumerator EffectSetRnd(EFF_MOVE move, int userID, Vector3 pos, float rotf, float sclf, Vector3 posR, float rotfR, float sclfR, int num, float Rot, float Interval)
+    public static IEnumerator EffectSetRnd(EFF_MOVE move, int userID, Vector3 pos, float rotf, float sclf, Vector3 posR, float rotfR, float sclfR = 0f, int num = 1, float Rot = 0f, float Interval = 0f)
     {
         float Rr = Rot / (float)num;
         rotf = rotf - (Rot - Rr) * 0.5f;
@@ -841,7 +841,7 @@ public class Data : MonoBehaviour
         Debug.Log("PlayEffect:over");
     }
 
-    public static void PlayEffectDot(EFF_MOVE move, int userID, Vector3 pos, float rotf, float sclf)
+    public static void PlayEffectDot(EFF_MOVE move, int userID, Vector3 pos, float rotf = 0f, float sclf = 1f)
     {
         Vector3 rot = new Vector3(0, 0, rotf);
         Vector3 scl = new Vector3(sclf, sclf, sclf);
@@ -895,7 +895,7 @@ public class Data : MonoBehaviour
         Debug.Log("PlayEffect:over");
     }
 
-    public static void PlayEffectRnd(EFF_MOVE move, int userID, Vector3 pos, float rotf, float sclf, Vector3 posR, float rotfR, float sclfR)
+    public static void PlayEffectRnd(EFF_MOVE move, int userID, Vector3 pos, float rotf = 0f, float sclf = 1f, Vector3 posR = default(Vector3), float rotfR = 0f, float sclfR = 0f)
     {
         pos += new Vector3(Random.Range(-posR.x, posR.x), Random.Range(-posR.y, posR.y), Random.Range(-posR.z, posR.z)); ;
         rotf = rotf + Random.Range(-rotfR, rotfR);
@@ -918,7 +918,7 @@ public class Data : MonoBehaviour
         Debug.Log("PlayEffect:over");
     }
 
-    public static void PlayEffectAtt(EFF_MOVE move, int userID, Vector3 pos, float rotf, float sclf, Transform tr1, Transform tr2)
+    public static void PlayEffectAtt(EFF_MOVE move, int userID, Vector3 pos, float rotf, float sclf, Transform tr1, Transform tr2 = null)
     {
         Vector3 rot = new Vector3(0, 0, rotf);
         Vector3 scl = new Vector3(sclf, sclf, sclf);

@@ -1298,4 +1298,12 @@ public class EffectController : MonoBehaviour
 	private Vector3 move_vec = Vector3.zero;
 
 	private Color color_to;
+
+	public enum STEP
+	{
+		NOACTIVE = -1,
+		DELAY,
+		MOVE,
+		DEAD
+	}
 }
