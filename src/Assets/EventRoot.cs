@@ -1551,7 +1551,7 @@ public class EventRoot : MonoBehaviour {
 	}
 	
 	public int GoldRate_EQ(){
-		int event_no = ( Data.sd.lvup_num/6 )+ 4;
+		int event_no = (int)( Data.sd.lvup_num/6 )+ 4;
 		return event_no+(int)(Mathf.Pow(1+ event_no,2.2f));
 	}
 	
