@@ -6,16 +6,11 @@ using Xunit;
 
 public class BattleTests
 {
-	static void Walk(Game g, params string[] dirs)
-	{
-		foreach (string d in dirs) g.Do("flick " + d, "wait 0.8");
-	}
-
 	// 46,2 から下へ3歩：ゾーン0の戦闘マス 46,5
 	static Game Zone0(Game g)
 	{
 		g.ToField();
-		Walk(g, "down", "down", "down");
+		g.Walk("down", "down", "down");
 		g.Do("wait 2");
 		Assert.Equal(STATE.BATTLE, Data.is_state);
 		return g;
@@ -70,7 +65,7 @@ public class BattleTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "down", "left", "left", "left", "left", "left", "left", "down");
+			g.Walk("down", "left", "left", "left", "left", "left", "left", "down");
 			g.Do("wait 2");
 			Assert.EndsWith("連戦：1/2", g.Banner);
 			Fight(g);
@@ -79,7 +74,7 @@ public class BattleTests
 			Assert.EndsWith("連戦：2/2", g.Banner);
 			Fight(g);
 			Assert.Contains("を入手した", Finish(g));   // 連戦の後は必ず素材
-			Walk(g, "up", "left", "left", "down");
+			g.Walk("up", "left", "left", "down");
 			g.Do("wait 2");
 			Assert.Equal(new[] { 38, 4 }, new[] { Data.PosX, Data.PosY });
 			Assert.EndsWith("強敵出現！", g.Banner);
@@ -176,7 +171,7 @@ public class BattleTests
 		{
 			g.ToField();
 			g.Do("click sub_menu_base", "wait 1", "click sub_menu_option", "wait 1", "click list 3", "wait 1", "click zoom_button", "wait 1");
-			Walk(g, "down", "down", "down");
+			g.Walk("down", "down", "down");
 			g.Do("wait 2");
 			Fight(g);
 			string seen = Finish(g);
@@ -195,7 +190,7 @@ public class BattleTests
 			g.Do("click zoom_button", "wait 5");
 			Assert.Equal(STATE.FIELD, Data.is_state);
 			Assert.Equal(new[] { 46, 4 }, new[] { Data.PosX, Data.PosY });
-			Walk(g, "right", "down");   // ゾーン1 47,5：何もしなければ負ける
+			g.Walk("right", "down");   // ゾーン1 47,5：何もしなければ負ける
 			for (int i = 0; i < 60 && Data.sd.hp > 0; i++) g.Do("wait 0.5");
 			g.Do("wait 5");
 			Assert.Equal(0, Data.sd.hp);

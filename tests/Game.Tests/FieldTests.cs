@@ -8,15 +8,6 @@ using Xunit;
 public class FieldTests
 {
 	// a route such as "down left*4 up": one flick per cell
-	static void Walk(Game g, string route)
-	{
-		foreach (string s in route.Split(' '))
-		{
-			string[] w = s.Split('*');
-			for (int i = w.Length > 1 ? int.Parse(w[1]) : 1; i > 0; i--) g.Do("flick " + w[0], "wait 0.8");
-		}
-	}
-
 	static void Click(Game g, string name) => g.Do("click " + name, "wait 0.5");
 
 	static (int, int) Cell => (Data.PosX, Data.PosY);
@@ -51,7 +42,7 @@ public class FieldTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "right*2");
+			g.Walk("right*2");
 			byte[] equip = Data.sd.equip.ToArray();
 			Game g2 = g.Restart();
 			g2.Do("wait 2");
@@ -70,7 +61,7 @@ public class FieldTests
 		{
 			g.ToField();
 			Data.SetFlag(8346);   // the story's last row (job 11); the next step saves it
-			Walk(g, "right");
+			g.Walk("right");
 			Game g2 = g.Restart();
 			g2.Do("wait 5");
 			Assert.Equal("おかえりなさい。ココロは、ちゃんと戻ってきたのね。", g2.Message);
@@ -90,12 +81,12 @@ public class FieldTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "up");
+			g.Walk("up");
 			Assert.Equal((46, 2, 0), (Data.PosX, Data.PosY, Data.sd.move_num));
-			Walk(g, "right");
+			g.Walk("right");
 			Assert.Equal((47, 2, 1), (Data.PosX, Data.PosY, Data.sd.move_num));
 			Assert.Equal((47, 2), (Data.sd.mapx, Data.sd.mapy));
-			Walk(g, "left");
+			g.Walk("left");
 			Assert.Equal((46, 2, 1), (Data.PosX, Data.PosY, Data.sd.move_num));
 			Click(g, "sword_button");
 			Assert.Contains("踏破数：1", g.Text("status_message"));
@@ -110,7 +101,7 @@ public class FieldTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "down right*18");
+			g.Walk("down right*18");
 			Assert.Equal((62, 3), Cell);
 			Assert.Equal(0, Data.GetFlag(0 + 4 * 64));
 		}
@@ -123,7 +114,7 @@ public class FieldTests
 		{
 			g.ToField();
 			Data.sd.hp = 7;   // under 15% of 50
-			Walk(g, "down*3");
+			g.Walk("down*3");
 			Assert.Equal((46, 4), Cell);
 			Assert.Equal("体力が足りません", g.Message);
 		}
@@ -136,12 +127,12 @@ public class FieldTests
 		{
 			g.ToField();
 			Data.sd.hp = 7;
-			Walk(g, "down left*6 down");
+			g.Walk("down left*6 down");
 			Assert.Equal(("体力が足りません", (40, 3)), (g.Message, Cell));   // chain 386
-			Walk(g, "left*2 down");
+			g.Walk("left*2 down");
 			Assert.Equal(("体力が足りません", (38, 3)), (g.Message, Cell));   // strong 387
 			Data.sd.hp = 8;
-			Walk(g, "down");
+			g.Walk("down");
 			Assert.Equal(((38, 4), STATE.BATTLE_START), (Cell, Data.is_state));
 		}
 	}
@@ -153,13 +144,13 @@ public class FieldTests
 		{
 			g.ToField();
 			Data.sd.hp = Data.sd.mp = 20;
-			Walk(g, "right*2");
+			g.Walk("right*2");
 			Assert.Equal(("お金を42入手した", 242u), (g.Message, Data.sd.gold));
-			Walk(g, "right");
+			g.Walk("right");
 			Assert.Equal(("お金を84入手した", 326u), (g.Message, Data.sd.gold));
-			Walk(g, "right*2");
+			g.Walk("right*2");
 			Assert.Equal(("ＨＰが8回復した", 28), (g.Message, Data.sd.hp));
-			Walk(g, "right");
+			g.Walk("right");
 			Assert.Equal(("ＭＰが12回復した", 32), (g.Message, Data.sd.mp));
 		}
 	}
@@ -171,7 +162,7 @@ public class FieldTests
 		{
 			g.ToField();
 			Assert.Null(Tile(54, 3));
-			Walk(g, "down right*3");
+			g.Walk("down right*3");
 			Assert.Equal("worldmap_0", Tile(49, 3));     // visited
 			Assert.Equal("worldmap_512", Tile(50, 3));   // unvisited
 			Assert.Equal("worldmap_18", Tile(49, 1));    // cliff beside visited cells
@@ -193,10 +184,10 @@ public class FieldTests
 			g.ToField();
 			Click(g, "zoom_button");
 			Assert.Equal("今は利用できない", g.Message);
-			Walk(g, "down*2");
+			g.Walk("down*2");
 			Click(g, "zoom_button");
 			Assert.Equal("今は利用できない", g.Message);
-			Walk(g, "right");
+			g.Walk("right");
 			Click(g, "zoom_button");
 			g.Do("wait 4");
 			Assert.Equal((46, 4), Cell);
@@ -210,11 +201,11 @@ public class FieldTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "down right*3 down");
+			g.Walk("down right*3 down");
 			Assert.Equal("他の場所へワープできる", g.Message);
 			Click(g, "Right_button");
 			Assert.Equal(("今は作動しない", (49, 4)), (g.Message, Cell));
-			Walk(g, "up right*4 down");
+			g.Walk("up right*4 down");
 			Click(g, "Right_button");
 			Assert.Equal(("東の祠", (49, 4)), (g.Message, Cell));
 		}
@@ -226,13 +217,13 @@ public class FieldTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "down right*5 down");
+			g.Walk("down right*5 down");
 			Assert.Equal("今は何も起きない", g.Message);
-			Walk(g, "up down");
+			g.Walk("up down");
 			Assert.Equal("マップ上のアイコンが更新", g.Message);
 			Assert.Equal(1u, Data.sd.crystal_num);
 			g.Do("wait 3");
-			Walk(g, "up down");
+			g.Walk("up down");
 			Assert.Equal(STATE.BATTLE_START, Data.is_state);
 			Assert.Equal(2, Data.eventroot.is_Boss);
 		}
@@ -244,13 +235,13 @@ public class FieldTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "down left*4 up");
+			g.Walk("down left*4 up");
 			Assert.Equal(("ココロが1足りない", (42, 3)), (g.Message, Cell));
-			Walk(g, "right*2 up");
+			g.Walk("right*2 up");
 			g.Do("wait 3", "tap", "wait 2", "tap", "wait 2");
 			Assert.Equal("ココロを１つ手に入れた", g.Message);
 			Assert.Equal(1, Data.sd.event_num);
-			Walk(g, "left*2");
+			g.Walk("left*2");
 			g.Do("wait 4");
 			Assert.Equal("……この景色、見覚えがある。", g.Message);
 			g.Do("tap", "wait 5", "tap", "wait 5", "tap", "wait 5");
@@ -265,16 +256,16 @@ public class FieldTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "down*2 left*2");
+			g.Walk("down*2 left*2");
 			Assert.StartsWith("【防具：鎖かたびら】 を入手した", g.Message);
 			Assert.Equal(1, Data.sd.item[126]);
 			g.Do("wait 1", "tap", "wait 1.5");
-			Walk(g, "up left*4 up");
+			g.Walk("up left*4 up");
 			Assert.Equal("古びた宝箱がある。\n中は空っぽだ……", g.Message);
-			Walk(g, "down left*2 up");
+			g.Walk("down left*2 up");
 			Assert.Equal("旅人が倒れている。\n「水を……水をくれ……」", g.Message);
 			g.Do("wait 1", "tap", "wait 1.5");
-			Walk(g, "down right*4 down");
+			g.Walk("down right*4 down");
 			Click(g, "talk_button");
 			Click(g, "list 1");
 			Assert.Equal("旅のお守りに、これをどうぞ。", g.Message);
@@ -293,11 +284,11 @@ public class FieldTests
 		{
 			g.ToField();
 			Data.sd.item[126] = 1;
-			Walk(g, "down*2 left*2");
+			g.Walk("down*2 left*2");
 			Assert.StartsWith("【素材：力のかけら】 を入手した", g.Message);
 			Assert.Equal((1, 1), (Data.sd.item[126], Data.sd.item[191]));
 			g.Do("wait 1", "tap", "wait 1.5");
-			Walk(g, "up left*2 down");
+			g.Walk("up left*2 down");
 			Click(g, "talk_button");
 			Click(g, "list 1");
 			g.Do("wait 4", "tap", "wait 5", "click NO_button", "wait 3");

@@ -45,6 +45,16 @@ public sealed class Game : IDisposable
 		return this;
 	}
 
+	// フリックで歩く：各語は方向か「方向*歩数」（"down right*3"）、一歩ごとに 0.8 秒待つ
+	public void Walk(params string[] route)
+	{
+		foreach (string s in string.Join(" ", route).Split(' ', StringSplitOptions.RemoveEmptyEntries))
+		{
+			string[] w = s.Split('*');
+			for (int i = w.Length > 1 ? int.Parse(w[1]) : 1; i > 0; i--) Do("flick " + w[0], "wait 0.8");
+		}
+	}
+
 	public string Text(string name)
 	{
 		GameObject g = Host.SceneObjects.FirstOrDefault(o => o != null && o.name == name && o.activeInHierarchy && o.GetComponent<Text>() != null);

@@ -6,11 +6,6 @@ using Xunit;
 
 public class TownTests
 {
-	static void Walk(Game g, params string[] dirs)
-	{
-		foreach (string d in dirs) g.Do("flick " + d, "wait 0.8");
-	}
-
 	// ボタンを押して表示が落ち着くのを待ち、メッセージを返す
 	static string Click(Game g, string name, float wait = 1)
 	{
@@ -29,7 +24,7 @@ public class TownTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "down", "down");
+			g.Walk("down", "down");
 			Assert.Equal("買物・会話・休憩ができます", g.Message);
 			Assert.Equal(1, Active(o => o.name == "town_base"));
 			Assert.Equal((46, 4), (Data.sd.mapx_cp, Data.sd.mapy_cp));
@@ -42,7 +37,7 @@ public class TownTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "down", "down");
+			g.Walk("down", "down");
 			Click(g, "shop_button");
 			Assert.Equal(6, ListEntries());
 			Assert.Equal("買いました", Click(g, "list 0", 0.5f));
@@ -63,7 +58,7 @@ public class TownTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "down", "down");
+			g.Walk("down", "down");
 			Data.sd.break_num = 5;
 			Click(g, "talk_button");
 			Assert.Equal(5, ListEntries());
@@ -71,7 +66,7 @@ public class TownTests
 			Assert.Equal("達成した！！", Click(g, "list 3", 0.5f));
 			Assert.Equal(660u, Data.sd.gold);
 			Click(g, "talk_button");
-			Walk(g, "up", "left", "left", "left", "left", "down");
+			g.Walk("up", "left", "left", "left", "left", "down");
 			Click(g, "talk_button");
 			Assert.Equal(2, ListEntries());
 			Assert.Equal("よく来たな、旅の者よ。", Click(g, "list 0"));
@@ -84,7 +79,7 @@ public class TownTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "down", "down");
+			g.Walk("down", "down");
 			Data.sd.hp = 10;
 			Data.sd.mp = 5;
 			Assert.StartsWith("60Gで休憩しますか？", Click(g, "inn_button"));
@@ -111,19 +106,19 @@ public class TownTests
 			Data.sd.move_num = 30;
 			Data.sd.hp = 5;
 			Data.sd.inn_time = now - TimeSpan.TicksPerHour;
-			Walk(g, "down", "down", "down");
+			g.Walk("down", "down", "down");
 			Assert.Equal((46, 4), (Data.PosX, Data.PosY));
 			Assert.Equal("HP/MP/バーストが回復した", Click(g, "inn_button"));
 			Assert.Equal((200u, 50), (Data.sd.gold, Data.sd.hp));
 
 			Data.sd.sub_time = now - TimeSpan.TicksPerMinute * 5;
-			Walk(g, "up", "up", "right", "right");
+			g.Walk("up", "up", "right", "right");
 			uint gold = Data.sd.gold;
 			Assert.Equal("お金を60G 入手した", Click(g, "inn_button"));
 			Assert.Equal(gold + 60, Data.sd.gold);
 
 			Data.sd.neko_time = now - TimeSpan.TicksPerHour * 2;
-			Walk(g, "right");
+			g.Walk("right");
 			gold = Data.sd.gold;
 			Assert.Equal("お金を151G 拾ってきた！", Click(g, "inn_button"));
 			Assert.Equal(gold + 151, Data.sd.gold);
@@ -136,16 +131,16 @@ public class TownTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "right", "right", "right", "right", "right", "right");
+			g.Walk("right", "right", "right", "right", "right", "right");
 			Data.sd.gold = 500;
-			Walk(g, "right");
+			g.Walk("right");
 			Assert.Equal((53, 2), (Data.PosX, Data.PosY));
 			Assert.StartsWith("380Gで訓練しますか？", g.Message);
 			Assert.Equal("装備品の熟練度が上昇", Click(g, "YES_button", 0.5f));
 			Assert.Equal(120u, Data.sd.gold);
 			Assert.Equal(2 + 13, Data.sd.item[21]);
 			g.Do("wait 5");
-			Walk(g, "left", "right");
+			g.Walk("left", "right");
 			Assert.Equal("訓練するには380G必要", g.Message);
 		}
 	}
@@ -198,7 +193,7 @@ public class TownTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "right");
+			g.Walk("right");
 			Click(g, "sub_menu_base");
 			Assert.Equal("システムメニューを表示します", Click(g, "sub_menu_option"));
 			Assert.Equal(10, ListEntries());
@@ -232,7 +227,7 @@ public class TownTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Walk(g, "right");
+			g.Walk("right");
 			Data.sd.item[22] = 1;
 			Click(g, "sub_menu_base");
 			Click(g, "sub_menu_option");
@@ -240,7 +235,7 @@ public class TownTests
 			Assert.Equal("……目を覚ますと、見知らぬ草原にいた。", g.Message);
 			g.ToField();
 			Assert.Equal((46, 2, 200u, 1, 1), (Data.PosX, Data.PosY, Data.sd.gold, (int)Data.sd.item[22], (int)Data.sd.etc[0]));
-			Walk(g, "right");
+			g.Walk("right");
 			Click(g, "sub_menu_base");
 			Click(g, "sub_menu_option");
 			Click(g, "list 5", 2);
