@@ -1305,6 +1305,7 @@ public class EventRoot : MonoBehaviour {
 			Data.AttackTime = 0;
 			if ( Data.AttackNum > 0 ) {
 				Data.ui.SetUnderMessage ( Data.AttackNum + "ブロック　破壊した！" );
+				Data.AttackNum = 0;
 			}
 			Data.ui.SetUnderMessage ( "敵を倒した！" );
 

@@ -396,7 +396,7 @@ public class UIController : MonoBehaviour
 
 	public void btn_LR (int number)
 	{
-		if (MenuNo == 4) {
+		if (MenuNo == 4 && OpenMenu == 1) {
 			//右ボタン
 			if (number == 1) {
 				page = page + 1;
@@ -978,7 +978,7 @@ public class UIController : MonoBehaviour
 				}
 				for (; i < 64 - 16; i++) {
 					item_list [i].gameObject.SetActive (true);
-					item_list [i].SetItem (189 + i);
+					item_list [i].SetItem (189 + i - 4);
 				}
 				SetMessage ("アイテムを確認します", -3);
 			} else if (number == 4) {
