@@ -55,9 +55,13 @@ public static class Scene
 		GameObject down = Make("menu_DOWN", Canvas);
 		foreach (string n in new[] { "sword", "armor", "helm" }) Item("item_" + n, Btn(n + "_button", down));
 		GameObject etc = Make("menu_base_move", Canvas);
+		etc.GetComponent<RectTransform>().anchorMin = new Vector2(0, 1);    // top left: the game slides it to x 410
 		foreach (string n in new[] { "sub_menu_item", "sub_menu_soul", "sub_menu_option" }) Btn(n, etc).SetActive(false);
+		// top centre: the game slides it to x -78 (all three buttons on screen), -396 (the inn button only), -600 (none), y -655
 		GameObject town = Make("town_base", Canvas);
-		foreach (string n in new[] { "shop_button", "talk_button", "inn_button" }) Btn(n, town);
+		town.GetComponent<RectTransform>().anchorMin = new Vector2(0.5f, 1);
+		string[] tb = { "shop_button", "talk_button", "inn_button" };
+		for (int i = 0; i < tb.Length; i++) Btn(tb[i], town).GetComponent<RectTransform>().anchoredPosition = new Vector2(160 * i - 160, 0);
 		town.SetActive(false);
 		GameObject menu = Make("main_menu", Canvas);
 		Slots = new GameObject[64];

@@ -39,6 +39,7 @@ public class Session
 				Input.SetKey(Key(w[1]), false); Host.Frame();
 				return "";
 			case "show": return Show();
+			case "map": return Map();
 			}
 			return "error: unknown command: " + line.Trim() + "\n";
 		}
@@ -97,11 +98,28 @@ public class Session
 		else g = Host.SceneObjects.FirstOrDefault(o => o != null && o.name == w[1] && o.activeInHierarchy && o.GetComponent<Button>() != null);
 		Button b = g != null && g.activeInHierarchy ? g.GetComponent<Button>() : null;
 		if (b == null) return "error: no active button " + what + "\n";
+		if (!OnScreen(g.transform)) return "error: " + what + " is off screen\n";
 		if (!b.interactable) return "error: " + what + " is not interactable\n";
 		b.onClick.Invoke();
 		Host.Frame();
 		return "";
 	}
+
+	// the canvas is Screen.width x height with its origin at the centre; each object's centre adds up over its parents
+	static bool OnScreen(Transform t)
+	{
+		float x = 0, y = 0, w = Screen.width, h = Screen.height;
+		for (; t != null && t.gameObject != Scene.Canvas; t = t.parent)
+		{
+			RectTransform r = (RectTransform)t;
+			x += r.anchoredPosition.x + (r.anchorMin.x - 0.5f) * w;
+			y += r.anchoredPosition.y + (r.anchorMin.y - 0.5f) * h;
+		}
+		return Mathf.Abs(x) <= w / 2 && Mathf.Abs(y) <= h / 2;
+	}
+
+	static GameObject Find(string name) => Host.SceneObjects.FirstOrDefault(o => o != null && o.name == name);
+	static string Line(string s) => s.Replace("\r", "").Replace("\n", "\\n");
 
 	static string Show()
 	{
@@ -110,11 +128,43 @@ public class Session
 		{
 			Text t = g != null && g.activeInHierarchy ? g.GetComponent<Text>() : null;
 			if (t != null && t.enabled && !string.IsNullOrEmpty(t.text))
-				s.Append(g.name).Append(": ").Append(t.text.Replace("\r", "").Replace("\n", "\\n")).Append('\n');
+				s.Append(g.name).Append(": ").Append(Line(t.text)).Append('\n');
 		}
 		s.Append("cell: ").Append(Data.PosX).Append(',').Append(Data.PosY).Append('\n');
 		if (Data.sd != null)
 			s.Append($"HP: {Data.sd.hp}/{Data.sd.maxhp} MP: {Data.sd.mp}/{Data.sd.maxmp} gold: {Data.sd.gold}\n");
-		return s.ToString();
+		GameObject face = Find("face_image"), sound = Find("Sound");
+		s.Append(string.Create(CultureInfo.InvariantCulture, $"SP bar: {Find("SP_Bar").GetComponent<Slider>().value:0.00} camera: {Camera.main.transform.position}"));
+		if (sound != null) s.Append(string.Create(CultureInfo.InvariantCulture, $" volume: {sound.GetComponent<AudioSource>().volume}"));
+		if (face.activeInHierarchy) s.Append(" face: ").Append(face.GetComponent<Image>().sprite?.name);
+		if (SocialConnector.LastText != null) s.Append("\nshared: ").Append(Line(SocialConnector.LastText));
+		if (Application.LastOpenedURL != null) s.Append("\nurl: ").Append(Application.LastOpenedURL);
+		return s.Append('\n').ToString();
+	}
+
+	// the window of map chips as drawn: the sprite each tile shows (worldmap_N: chip N+1, or N+1-512 when drawn dim)
+	static string Map()
+	{
+		MapController[] tiles = Data.map.GetComponentsInChildren<MapController>();
+		int x0 = tiles.Min(m => m.x), x1 = tiles.Max(m => m.x);
+		StringBuilder s = new StringBuilder($"map x {x0}..{x1}, one row per y\n");
+		foreach (var row in tiles.GroupBy(m => m.y).OrderBy(r => r.Key))
+		{
+			s.Append($"{row.Key,3}");
+			for (int x = x0; x <= x1; x++)
+			{
+				string t = " ", icon = "";
+				foreach (MapController m in row.Where(m => m.x == x && m.mySpriteRenderer.enabled))
+				{
+					string n = m.mySpriteRenderer.sprite.name;
+					int k = n.StartsWith("worldmap_") ? int.Parse(n.Substring(9)) : -1;
+					if (m.layer == 1) icon = k < 0 ? "391" : (k % 512 + 1).ToString();   // only chip 391 shows an effect sprite
+					else t = k % 32 >= 18 ? (k < 512 ? "#" : "=") : (k < 512 ? "." : "~");
+				}
+				s.Append(' ').Append(t).Append(icon.PadRight(3)).Append(x == Data.PosX && row.Key == Data.PosY ? '@' : ' ');
+			}
+			s.Append('\n');
+		}
+		return s.Append(". visited  ~ unvisited  # cliff near a visited cell  = cliff far  NNN icon chip drawn over  @ player\n").ToString();
 	}
 }
