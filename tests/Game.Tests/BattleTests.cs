@@ -6,8 +6,8 @@ using Xunit;
 
 public class BattleTests
 {
-	// 46,2 から下へ3歩：ゾーン0の戦闘マス 46,5
-	static Game Zone0(Game g)
+	// 46,2 から下へ3歩：ゾーン1の戦闘マス 46,5
+	static Game Zone1(Game g)
 	{
 		g.ToField();
 		g.Walk("down", "down", "down");
@@ -47,12 +47,12 @@ public class BattleTests
 	[Fact]
 	public void Job13_BattleCellBuildsEnemiesOfItsZone()
 	{
-		using (Game g = Zone0(new Game()))
+		using (Game g = Zone1(new Game()))
 		{
 			Assert.InRange(Data.nEnemyCount, 2, 4);
 			for (int i = 0; i < Data.nEnemyCount; i++)
 			{
-				Assert.Contains(Data.Enemy[i].ID, new[] { 1, 2 });   // 草原の魔獣の一覧
+				Assert.Contains(Data.Enemy[i].ID, new[] { 1, 2, 5, 6 });   // ゾーン1の二行の敵
 				Assert.True(Data.Enemy[i].block_num > 0);
 			}
 			Assert.Equal("\nタップでスキル発動\nフリックで移動＆攻撃", g.Banner);
@@ -65,29 +65,42 @@ public class BattleTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			g.Walk("down", "left", "left", "left", "left", "left", "left", "down");
+			g.Walk("down right*4 down");   // 50,4：ゾーン2の連戦
 			g.Do("wait 2");
 			Assert.EndsWith("連戦：1/2", g.Banner);
-			Fight(g);
-			g.Do("wait 5");
+			g.Do("key Delete", "wait 5");
 			Assert.Equal(STATE.BATTLE, Data.is_state);
 			Assert.EndsWith("連戦：2/2", g.Banner);
-			Fight(g);
+			g.Do("key Delete");
 			Assert.Contains("を入手した", Finish(g));   // 連戦の後は必ず素材
-			g.Walk("up", "left", "left", "down");
+			g.Walk("up right*6 down");   // 56,4：ゾーン2の強敵はゾーン4の敵
 			g.Do("wait 2");
-			Assert.Equal(new[] { 38, 4 }, new[] { Data.PosX, Data.PosY });
+			Assert.Equal(new[] { 56, 4 }, new[] { Data.PosX, Data.PosY });
 			Assert.EndsWith("強敵出現！", g.Banner);
-			Assert.Equal(7, Data.Enemy[0].ID);   // 強敵の行の敵
+			Assert.Equal(7, Data.Enemy[0].ID);
+		}
+	}
+
+	// 敵が一体倒れるたびに、表示したブロック数と持ち越した数を記録する
+	class FallWatch : MonoBehaviour
+	{
+		public readonly System.Collections.Generic.List<(int shown, int kept)> Falls = new();
+		int count = -1;
+		void Update()
+		{
+			Match m = Regex.Match(GameObject.Find("banner_message").GetComponent<UnityEngine.UI.Text>().text, "(\\d+)ブロック　破壊した！\n敵を倒した！$");
+			if (Data.nEnemyCount < count && Data.nEnemyCount > 0 && m.Success) Falls.Add((int.Parse(m.Groups[1].Value), Data.AttackNum));
+			count = Data.nEnemyCount;
 		}
 	}
 
 	[Fact]
 	public void Job14_FlickBreaksBlocksAndCoinsAddToTheBattleGold()
 	{
-		using (Game g = Zone0(new Game()))
+		using (Game g = Zone1(new Game()))
 		{
 			int blocks = Data.Enemy.Take(Data.nEnemyCount).Sum(e => e.block_num);
+			FallWatch w = new GameObject("watch").AddComponent<FallWatch>();
 			Attack(g);
 			Attack(g);
 			g.Do("wait 1.5");
@@ -95,13 +108,16 @@ public class BattleTests
 			Assert.True(Data.Enemy.Take(Data.nEnemyCountMAX).Sum(e => e.block_num) < blocks);
 			Assert.True(Data.getgold > 0);
 			Assert.Equal(200u, Data.sd.gold);
+			Fight(g);
+			Assert.NotEmpty(w.Falls);
+			Assert.All(w.Falls, f => Assert.True(f.kept < f.shown));   // 次の敵の数に持ち越さない
 		}
 	}
 
 	[Fact]
 	public void Job15_EnemyAttacksHurt()
 	{
-		using (Game g = Zone0(new Game()))
+		using (Game g = Zone1(new Game()))
 		{
 			for (int i = 0; i < 20 && Data.sd.hp == 50; i++) g.Do("wait 0.5");
 			Assert.EndsWith("6のダメージを受けた！", g.Banner);
@@ -112,7 +128,7 @@ public class BattleTests
 	[Fact]
 	public void Job16_TapUsesTheWeaponSkill()
 	{
-		using (Game g = Zone0(new Game()))
+		using (Game g = Zone1(new Game()))
 		{
 			g.Do("tap");
 			Assert.Contains("【薙ぎ払い(MP6)】を発動", g.Banner);
@@ -124,7 +140,7 @@ public class BattleTests
 	[Fact]
 	public void Job16_SkillWithoutEnoughMpIsRefused()
 	{
-		using (Game g = Zone0(new Game()))
+		using (Game g = Zone1(new Game()))
 		{
 			Data.sd.mp = 5;
 			g.Do("tap", "wait 0.3");
@@ -136,11 +152,11 @@ public class BattleTests
 	[Fact]
 	public void Job17_FullSpOpensTheBurstButton()
 	{
-		using (Game g = new Game())
+		using (Game g = Zone1(new Game()))
 		{
-			g.ToField();
-			Data.sd.sp_skill = 10000;   // 満タンのまま戦闘に入るとバーストのボタンが出る
-			Zone0(g).Do("click inn_button", "wait 0.5");
+			Assert.Equal("error: inn_button is off screen\n", g.Session.Do("click inn_button"));   // 街メニューは画面の外
+			Data.sd.sp_skill = 9900;
+			g.Do("tap", "wait 0.5", "click inn_button", "wait 0.5");   // スキルで満タンになるとバーストのボタンが出る
 			Assert.Equal("バースト：4.0秒間　無敵になった", g.Message);
 			Assert.Equal(0, Data.sd.sp_skill);
 		}
@@ -149,7 +165,7 @@ public class BattleTests
 	[Fact]
 	public void Job18_VictoryPaysGoldAndRaisesProficiency()
 	{
-		using (Game g = Zone0(new Game()))
+		using (Game g = Zone1(new Game()))
 		{
 			int enemies = Data.nEnemyCount;
 			Fight(g);
@@ -185,12 +201,12 @@ public class BattleTests
 	[Fact]
 	public void Job19_RetreatAndDefeatReturnToThePreviousCell()
 	{
-		using (Game g = Zone0(new Game()))
+		using (Game g = Zone1(new Game()))
 		{
 			g.Do("click zoom_button", "wait 5");
 			Assert.Equal(STATE.FIELD, Data.is_state);
 			Assert.Equal(new[] { 46, 4 }, new[] { Data.PosX, Data.PosY });
-			g.Walk("right", "down");   // ゾーン1 47,5：何もしなければ負ける
+			g.Walk("right", "down");   // ゾーン2 47,5：何もしなければ負ける
 			for (int i = 0; i < 60 && Data.sd.hp > 0; i++) g.Do("wait 0.5");
 			g.Do("wait 5");
 			Assert.Equal(0, Data.sd.hp);
@@ -202,7 +218,7 @@ public class BattleTests
 	[Fact]
 	public void Job20_DeleteBreaksEveryEnemyAndLeftControlRunsTheEvents()
 	{
-		using (Game g = Zone0(new Game()))
+		using (Game g = Zone1(new Game()))
 		{
 			g.Do("key Delete", "wait 0.5");
 			Assert.Equal(0, Data.nEnemyCount);

@@ -42,14 +42,14 @@ public class FieldTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			g.Walk("right*2");
+			g.Walk("down right*2 down*2");   // 48,5 のお金
 			byte[] equip = Data.sd.equip.ToArray();
 			Game g2 = g.Restart();
 			g2.Do("wait 2");
 			Assert.Equal("冒険を再開します。", g2.Message);
 			g2.Do("wait 8");
 			Assert.Equal(STATE.FIELD, Data.is_state);
-			Assert.Equal((48, 2, 242u), (Data.PosX, Data.PosY, Data.sd.gold));
+			Assert.Equal((48, 5, 242u), (Data.PosX, Data.PosY, Data.sd.gold));
 			Assert.Equal(equip, Data.sd.equip);
 		}
 	}
@@ -93,8 +93,7 @@ public class FieldTests
 		}
 	}
 
-	// FAILS until fixed: map.tmx has no cliff border and TMXLoader.Layer.Get reads 0 (walkable) off the map,
-	// so the player walks on to 64,3 and its flag lands on cell 0,4
+	// off the map the flag of 64,3 would land on cell 0,4
 	[Fact]
 	public void MapEdge_RefusesLikeACliff()
 	{
@@ -127,16 +126,17 @@ public class FieldTests
 		{
 			g.ToField();
 			Data.sd.hp = 7;
-			g.Walk("down left*6 down");
-			Assert.Equal(("体力が足りません", (40, 3)), (g.Message, Cell));   // chain 386
-			g.Walk("left*2 down");
-			Assert.Equal(("体力が足りません", (38, 3)), (g.Message, Cell));   // strong 387
+			g.Walk("down right*4 down");
+			Assert.Equal(("体力が足りません", (50, 3)), (g.Message, Cell));   // chain 386
+			g.Walk("right*6 down");
+			Assert.Equal(("体力が足りません", (56, 3)), (g.Message, Cell));   // strong 387
 			Data.sd.hp = 8;
 			g.Walk("down");
-			Assert.Equal(((38, 4), STATE.BATTLE_START), (Cell, Data.is_state));
+			Assert.Equal(((56, 4), STATE.BATTLE_START), (Cell, Data.is_state));
 		}
 	}
 
+	// seed 10 draws the icons over the unvisited zone cells of SetMapChipSUB's pass; a stepped one shows its zone again
 	[Fact]
 	public void BonusCells_PayGoldHpMp()
 	{
@@ -144,13 +144,13 @@ public class FieldTests
 		{
 			g.ToField();
 			Data.sd.hp = Data.sd.mp = 20;
-			g.Walk("right*2");
+			Assert.Equal((417, 450), (Data.mapdata.layer2.Get(48, 5), Data.mapdata.layer2_old.Get(48, 5)));
+			g.Walk("down right*2 down*2");
 			Assert.Equal(("お金を42入手した", 242u), (g.Message, Data.sd.gold));
-			g.Walk("right");
-			Assert.Equal(("お金を84入手した", 326u), (g.Message, Data.sd.gold));
-			g.Walk("right*2");
+			Assert.Equal(450, Data.mapdata.layer2.Get(48, 5));
+			g.Walk("up*2 left*6 down*2");
 			Assert.Equal(("ＨＰが8回復した", 28), (g.Message, Data.sd.hp));
-			g.Walk("right");
+			g.Walk("up*2 left*4 down");
 			Assert.Equal(("ＭＰが12回復した", 32), (g.Message, Data.sd.mp));
 		}
 	}
@@ -201,6 +201,7 @@ public class FieldTests
 		using (Game g = new Game())
 		{
 			g.ToField();
+			g.Do("click sub_menu_base", "wait 1", "click sub_menu_soul", "wait 1", "click zoom_button", "wait 1");   // 閉じたソウル画面は L/R を取らない
 			g.Walk("down right*3 down");
 			Assert.Equal("他の場所へワープできる", g.Message);
 			Click(g, "Right_button");
@@ -219,7 +220,9 @@ public class FieldTests
 			g.ToField();
 			g.Walk("down right*5 down");
 			Assert.Equal("今は何も起きない", g.Message);
-			g.Walk("up down");
+			g.Walk("up right down");   // ゾーン3の残りの一マス
+			g.Do("wait 2", "key Delete", "hold LeftControl 4", "wait 3");
+			g.Walk("left");
 			Assert.Equal("マップ上のアイコンが更新", g.Message);
 			Assert.Equal(1u, Data.sd.crystal_num);
 			g.Do("wait 3");
@@ -285,8 +288,8 @@ public class FieldTests
 			g.ToField();
 			Data.sd.item[126] = 1;
 			g.Walk("down*2 left*2");
-			Assert.StartsWith("【素材：力のかけら】 を入手した", g.Message);
-			Assert.Equal((1, 1), (Data.sd.item[126], Data.sd.item[191]));
+			Assert.Matches("^【素材：(命|魔力|力|守り)のかけら】 を入手した", g.Message);
+			Assert.Equal(1, Data.sd.item[126]);
 			g.Do("wait 1", "tap", "wait 1.5");
 			g.Walk("up left*2 down");
 			Click(g, "talk_button");

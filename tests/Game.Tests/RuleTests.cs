@@ -52,7 +52,7 @@ public class RuleTests
 			TMXLoader map = Data.mapdata;
 			Assert.Equal(19, map.layer.Get(46, 1));
 			Assert.Equal(1, map.layer.Get(46, 2));
-			Assert.Equal(322, map.layer2_old.Get(53, 2));
+			Assert.Equal(449, map.layer2_old.Get(46, 4));   // the town stands on its zone's chip
 			Assert.Equal(0, map.layer.Get(-1, 2));
 			Assert.Equal(0, map.layer.Get(64, 2));
 

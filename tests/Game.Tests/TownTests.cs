@@ -67,6 +67,9 @@ public class TownTests
 			Assert.Equal(660u, Data.sd.gold);
 			Click(g, "talk_button");
 			g.Walk("up", "left", "left", "left", "left", "down");
+			Click(g, "shop_button");
+			Assert.Equal(5, ListEntries());
+			Click(g, "shop_button");
 			Click(g, "talk_button");
 			Assert.Equal(2, ListEntries());
 			Assert.Equal("よく来たな、旅の者よ。", Click(g, "list 0"));
@@ -86,8 +89,10 @@ public class TownTests
 			Click(g, "NO_button", 2);
 			Assert.Equal((200u, 10, 5), (Data.sd.gold, Data.sd.hp, Data.sd.mp));
 			Click(g, "inn_button");
+			short[] icons = Enumerable.Range(0, 4096).Select(i => Data.mapdata.layer2.Get(i % 64, i / 64)).ToArray();
 			Assert.Equal("マップアイコンが更新", Click(g, "YES_button", 0.5f));
 			Assert.Equal((140u, 50, 50), (Data.sd.gold, Data.sd.hp, Data.sd.mp));
+			Assert.NotEqual(icons, Enumerable.Range(0, 4096).Select(i => Data.mapdata.layer2.Get(i % 64, i / 64)));
 			g.Do("wait 3");
 			Data.sd.gold = 59;
 			Assert.Equal("休憩には60G必要です", Click(g, "inn_button"));
@@ -112,13 +117,13 @@ public class TownTests
 			Assert.Equal((200u, 50), (Data.sd.gold, Data.sd.hp));
 
 			Data.sd.sub_time = now - TimeSpan.TicksPerMinute * 5;
-			g.Walk("up", "up", "right", "right");
+			g.Walk("right", "right", "down");   // 48,5 のお金
 			uint gold = Data.sd.gold;
 			Assert.Equal("お金を60G 入手した", Click(g, "inn_button"));
 			Assert.Equal(gold + 60, Data.sd.gold);
 
 			Data.sd.neko_time = now - TimeSpan.TicksPerHour * 2;
-			g.Walk("right");
+			g.Walk("up");
 			gold = Data.sd.gold;
 			Assert.Equal("お金を151G 拾ってきた！", Click(g, "inn_button"));
 			Assert.Equal(gold + 151, Data.sd.gold);
@@ -177,11 +182,17 @@ public class TownTests
 		{
 			g.ToField();
 			Click(g, "sub_menu_base");
+			Click(g, "sub_menu_option");
+			Click(g, "list 2", 0.5f);   // デバッグ：全入手
+			Click(g, "sub_menu_base");
 			Assert.Equal("アイテムを確認します", Click(g, "sub_menu_item"));
 			Assert.Equal(48, Slots());
+			Assert.Equal(Enumerable.Range(189, 48), Scene.Slots.Take(48).Select(s => s.GetComponent<ItemController>().item_no).OrderBy(i => i));
 			Click(g, "sub_menu_base");
 			Click(g, "sub_menu_soul");
 			Assert.Equal("ソウルを確認します　page:1", Click(g, "Right_button", 0.5f));
+			Click(g, "item 8", 0.5f);   // 261：何もない場所
+			Assert.Equal(new byte[] { 21, 105, 147, 0 }, Data.sd.equip);
 			Assert.Equal("素材を確認します", Click(g, "Left_button", 0.5f));
 			Assert.Equal("ソウルを確認します　page:4", Click(g, "Left_button", 0.5f));
 		}
