@@ -56,6 +56,7 @@ public static class Scene
 		foreach (string n in new[] { "sword", "armor", "helm" }) Item("item_" + n, Btn(n + "_button", down));
 		GameObject etc = Make("menu_base_move", Canvas);
 		etc.GetComponent<RectTransform>().anchorMin = new Vector2(0, 1);    // top left: the game slides it to x 410
+		etc.GetComponent<RectTransform>().anchoredPosition = new Vector2(410, 500);    // where the game rests it when closed
 		foreach (string n in new[] { "sub_menu_item", "sub_menu_soul", "sub_menu_option" }) Btn(n, etc).SetActive(false);
 		// top centre: the game slides it to x -78 (all three buttons on screen), -396 (the inn button only), -600 (none), y -655
 		GameObject town = Make("town_base", Canvas);

@@ -146,6 +146,7 @@ public class Session
 	static string Map()
 	{
 		MapController[] tiles = Data.map.GetComponentsInChildren<MapController>();
+		if (tiles.Length == 0) return "no map is shown\n";
 		int x0 = tiles.Min(m => m.x), x1 = tiles.Max(m => m.x);
 		StringBuilder s = new StringBuilder($"map x {x0}..{x1}, one row per y\n");
 		foreach (var row in tiles.GroupBy(m => m.y).OrderBy(r => r.Key))
