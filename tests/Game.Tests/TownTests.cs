@@ -89,10 +89,11 @@ public class TownTests
 			Click(g, "NO_button", 2);
 			Assert.Equal((200u, 10, 5), (Data.sd.gold, Data.sd.hp, Data.sd.mp));
 			Click(g, "inn_button");
-			short[] icons = Enumerable.Range(0, 4096).Select(i => Data.mapdata.layer2.Get(i % 64, i / 64)).ToArray();
+			short[] Icons() => Enumerable.Range(0, 4096).Select(i => Data.mapdata.layer2.Get(i % 64, i / 64)).ToArray();
+			short[] icons = Icons();
 			Assert.Equal("マップアイコンが更新", Click(g, "YES_button", 0.5f));
 			Assert.Equal((140u, 50, 50), (Data.sd.gold, Data.sd.hp, Data.sd.mp));
-			Assert.NotEqual(icons, Enumerable.Range(0, 4096).Select(i => Data.mapdata.layer2.Get(i % 64, i / 64)));
+			Assert.NotEqual(icons, Icons());
 			g.Do("wait 3");
 			Data.sd.gold = 59;
 			Assert.Equal("休憩には60G必要です", Click(g, "inn_button"));
