@@ -46,6 +46,12 @@ public class TownTests
 			Assert.Equal("売り切れです", Click(g, "list 0", 0.5f));
 			Assert.Equal("お金が足りません", Click(g, "list 5", 0.5f));
 			Assert.Equal(187u, Data.sd.gold);
+			// 旗で開く店がまだない街 42,4：店ボタンは何もせず、他のメニューは開ける
+			Click(g, "shop_button");
+			Data.csv_ev[Array.FindIndex(Data.csv_ev, e => e.TYPE == 'S' && e.X_CHIP == 42)].GET_FLAG = 1;
+			g.Walk("up left*4 down");
+			Click(g, "shop_button");
+			Assert.Equal("武器を変更します", Click(g, "sword_button"));
 			g.Restart();
 			Assert.Equal(187u, Data.sd.gold);
 			Assert.Equal(1, Data.sd.item[22]);

@@ -562,6 +562,9 @@ public class UIController : MonoBehaviour
 		//最終アニメ中は何もしない
 		if (domovewin)
 			return;
+		//店のない場所では何もしない
+		if (Data.eventroot.GetTownEvent (0) == -1)
+			return;
 
 		if (Data.is_state == 0 && MenuNo_next == -1) {
 			menu_back.gameObject.SetActive (true);
@@ -1031,6 +1034,10 @@ public class UIController : MonoBehaviour
 					iTwe (list_pos.anchoredPosition.y, +20.0f
 						, 0.3f, iTween.EaseType.easeInOutQuad, "UpdateListMove", "CompleteListMove");
 					OpenMenu = 1;
+				} else {
+					//項目がなければ開きかけたメニューを閉じる
+					MenuNo_next = -1;
+					CloseWindow ();
 				}
 			}
 			for (; i < item_list.Length; i++) {
