@@ -150,7 +150,9 @@ public class FieldTests
 			Assert.Equal(450, Data.mapdata.layer2.Get(48, 5));
 			g.Walk("up*2 left*6 down*2");
 			Assert.Equal(("ＨＰが8回復した", 28), (g.Message, Data.sd.hp));
-			g.Walk("up*2 left*4 down");
+			g.Walk("up*2 left*4");
+			g.Do("flick down");   // 宝石は左上の宝石の欄へ飛ぶ
+			Assert.True(Data.Eff.Single(e => e != null && e.gameObject.activeSelf && e.movetype == EFF_MOVE.GEM_GET).transform.position.x < Camera.main.transform.position.x);
 			Assert.Equal(("ＭＰが12回復した", 32), (g.Message, Data.sd.mp));
 		}
 	}

@@ -982,7 +982,7 @@ public class EffectController : MonoBehaviour
 			}
 			if (this.movetype == EFF_MOVE.GOLD_GET || this.movetype == EFF_MOVE.GEM_GET)
 			{
-				this.target_pos = Camera.main.transform.position + new Vector3(1.6f, 3.6f, 0f) * (Camera.main.transform.position.z / -4f);
+				this.target_pos = Camera.main.transform.position + new Vector3((this.movetype == EFF_MOVE.GEM_GET) ? -1.6f : 1.6f, 3.6f, 0f) * (Camera.main.transform.position.z / -4f);
 				Vector3 vector2 = this.target_pos - base.transform.position;
 				vector2.z = 0f;
 				float magnitude = vector2.magnitude;
