@@ -657,7 +657,7 @@ public class BlockRoot : MonoBehaviour {
 
 		if(maxtime + waittime < move_time){
 			for(int i = 0;i < Data.en[ID].MV.Length;i++){
-				MVNO = (MVNO + i) % Data.en[ID].MV.Length;
+				if(i != 0) MVNO = (MVNO + 1) % Data.en[ID].MV.Length;
 
 				if(Data.en[ID].MV[MVNO].conditions < 10){
 					if(i != 0 && step_count == 0) break;

@@ -122,6 +122,14 @@ public class BattleTests
 			for (int i = 0; i < 20 && Data.sd.hp == 50; i++) g.Do("wait 0.5");
 			Assert.EndsWith("6のダメージを受けた！", g.Banner);
 			Assert.Equal(44, Data.sd.hp);
+			// 動きが三つ：二つ目（条件 30 以上）が見送られたら三つ目へ
+			BlockRoot e = Data.Enemy[0];
+			iEnemyMove m = Data.en[e.ID].MV[0], pass = m, next = m;
+			pass.conditions = 30;
+			next.type = (byte)EnemyMove.FREEMOVE;
+			Data.en[e.ID].MV = new[] { m, pass, next };
+			for (int i = 0; i < 20 && e.MVNO == 0; i++) g.Do("wait 0.5");
+			Assert.Equal((2, EnemyMove.FREEMOVE), (e.MVNO, e.enemy_move));
 		}
 	}
 
