@@ -742,7 +742,7 @@ public class EventRoot : MonoBehaviour {
 			}
 			if (mapnum == 322) {													//事務所
 				color = GoldRate_EQ () * 10;
-				if ( Data.sd.gold > color ) {
+				if ( Data.sd.gold >= color ) {
 					Data.eventroot.DirectEvent ( 12 );
 				} else {
 					Data.ui.SetMessage ( "訓練するには" + color + "G必要", -1 );
@@ -1292,10 +1292,10 @@ public class EventRoot : MonoBehaviour {
 				wait = 0;
 				step = 1;
 				Data.AttackTime = 0;
-				Data.AttackNum = 0;
 				if ( Data.AttackNum > 0 ) {
 					Data.ui.SetUnderMessage ( Data.AttackNum + "ブロック　破壊した！" );
 				}
+				Data.AttackNum = 0;
 				Data.ui.SetUnderMessage ( "敵を全て倒した！" );
 				if( is_Boss != 1 ){
 					Data.playercontroller.TimeScale_time = 0.9f;//スローモーション

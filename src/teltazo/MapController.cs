@@ -30,8 +30,7 @@ public class MapController : MonoBehaviour {
             if(this.gameObject.transform.localScale.x > 10.0f || mapchip == 390)
             {
                 target_color = Color.white;
-                mapchip = 111 + (int)(Data.MainTime * 10.0f) % 10;
-                mySpriteRenderer.sprite = Data.eff_sprites[mapchip];
+                mySpriteRenderer.sprite = Data.eff_sprites[111 + (int)(Data.MainTime * 10.0f) % 10];
             }
             else
             if (layer == 1 && mapchip > 383)

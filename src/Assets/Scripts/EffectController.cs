@@ -941,6 +941,7 @@ public class EffectController : MonoBehaviour
 					vector.x *= (float)num2;
 					vector.y *= (float)num3;
 					this.pos_add = vector;
+					base.transform.position = position;
 				}
 			}
 			if (this.movetype == EFF_MOVE.NORMAL3 && this.FlagC(EffFlag.USE_CHILD))

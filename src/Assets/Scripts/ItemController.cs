@@ -72,7 +72,7 @@ public class ItemController : MonoBehaviour
 
 			i_gage.enabled = true;
 		
-			if (item_no <= 189)
+			if (item_no < 189)
 			{
 				byte f = 0;
 				for (; v < 5; v++)

@@ -465,6 +465,11 @@ public class ListController : MonoBehaviour
 				//貴重品関連では無かった
 				flower = 2;
 			}
+			//99個持っていたら買えない
+			if(Data.sd.item[No] >= 99)
+			{
+				flower = 0;
+			}
 		} else {
 			
 			//アイテムが0だったら1個持てる
