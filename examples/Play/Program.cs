@@ -1,4 +1,4 @@
-// Plays the game from typed commands (JOBS.md): `Play [--prefs PATH] [FILE]`, commands from FILE or standard input
+// Plays the game from typed commands (see README): `Play [--prefs PATH] [FILE]`, commands from FILE or standard input
 using System;
 using System.IO;
 using System.Text;

@@ -1,4 +1,4 @@
-// One game run: builds the scene and turns the commands of JOBS.md into frames, touches, keys and clicks
+// One game run: builds the scene and turns the typed commands into frames, touches, keys and clicks
 using System;
 using System.Globalization;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs 13–20 of JOBS.md: battles on the field's battle cells
+// Battles on the field's battle cells
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -45,7 +45,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void Job13_BattleCellBuildsEnemiesOfItsZone()
+	public void BattleCellBuildsEnemiesOfItsZone()
 	{
 		using (Game g = Zone1(new Game()))
 		{
@@ -60,7 +60,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void Job13_ChainCellFightsItsWholeListThenStrongCellAnnouncesItsEnemy()
+	public void ChainCellFightsItsWholeListThenStrongCellAnnouncesItsEnemy()
 	{
 		using (Game g = new Game())
 		{
@@ -95,7 +95,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void Job14_FlickBreaksBlocksAndCoinsAddToTheBattleGold()
+	public void FlickBreaksBlocksAndCoinsAddToTheBattleGold()
 	{
 		using (Game g = Zone1(new Game()))
 		{
@@ -115,7 +115,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void Job15_EnemyAttacksHurt()
+	public void EnemyAttacksHurt()
 	{
 		using (Game g = Zone1(new Game()))
 		{
@@ -134,7 +134,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void Job16_TapUsesTheWeaponSkill()
+	public void TapUsesTheWeaponSkill()
 	{
 		using (Game g = Zone1(new Game()))
 		{
@@ -146,7 +146,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void Job16_SkillWithoutEnoughMpIsRefused()
+	public void SkillWithoutEnoughMpIsRefused()
 	{
 		using (Game g = Zone1(new Game()))
 		{
@@ -158,7 +158,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void Job17_FullSpOpensTheBurstButton()
+	public void FullSpOpensTheBurstButton()
 	{
 		using (Game g = Zone1(new Game()))
 		{
@@ -171,7 +171,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void Job18_VictoryPaysGoldAndRaisesProficiency()
+	public void VictoryPaysGoldAndRaisesProficiency()
 	{
 		using (Game g = Zone1(new Game()))
 		{
@@ -189,7 +189,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void Job18_MasteryRaisesMaxHpAndMp()
+	public void MasteryRaisesMaxHpAndMp()
 	{
 		using (Game g = new Game())
 		{
@@ -207,7 +207,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void Job19_RetreatAndDefeatReturnToThePreviousCell()
+	public void RetreatAndDefeatReturnToThePreviousCell()
 	{
 		using (Game g = Zone1(new Game()))
 		{
@@ -224,7 +224,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void Job20_DeleteBreaksEveryEnemyAndLeftControlRunsTheEvents()
+	public void DeleteBreaksEveryEnemyAndLeftControlRunsTheEvents()
 	{
 		using (Game g = Zone1(new Game()))
 		{

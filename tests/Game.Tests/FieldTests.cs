@@ -1,4 +1,4 @@
-// Start and save (JOBS.md 1–3) and the field (4–12): one test per job, then the rules they rest on
+// Start and save, and the field: one test for each thing the player does, then the rules they rest on
 using System;
 using System.IO;
 using System.Linq;
@@ -7,7 +7,7 @@ using Xunit;
 
 public class FieldTests
 {
-	// a route such as "down left*4 up": one flick per cell
+	// ボタンを押して 0.5 秒待つ
 	static void Click(Game g, string name) => g.Do("click " + name, "wait 0.5");
 
 	static (int, int) Cell => (Data.PosX, Data.PosY);
@@ -60,7 +60,7 @@ public class FieldTests
 		using (Game g = new Game())
 		{
 			g.ToField();
-			Data.SetFlag(8346);   // the story's last row (job 11); the next step saves it
+			Data.SetFlag(8346);   // the story's last row; the next step saves it
 			g.Walk("right");
 			Game g2 = g.Restart();
 			g2.Do("wait 5");

@@ -1,4 +1,4 @@
-// The rules that the jobs rest on, in the game's own missing classes: STATE order, Sound, TMXLoader
+// The rules that the game rests on, in the game's own missing classes: STATE order, Sound, TMXLoader
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 21–29 of JOBS.md: towns (arrival, shop, talk, inn, training office) and the menus
+// Towns (arrival, shop, talk, inn, training office) and the menus
 using System;
 using System.Linq;
 using UnityEngine;
