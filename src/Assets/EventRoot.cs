@@ -59,11 +59,11 @@ public class EventRoot : MonoBehaviour {
 
 				}
 				if ( wait > 1.5f && step2 == 1 ) {
-					if ( Data.sd.item[199] > 0 ) {
-						Data.AddHp ( Data.sd.item[199] * 1 );
+					if ( Data.sd.item[Data.i_MOVE_HP] > 0 ) {
+						Data.AddHp ( Data.sd.item[Data.i_MOVE_HP] * 1 );
 					}
-					if ( Data.sd.item[200] > 0 ) {
-						Data.AddMp ( Data.sd.item[200] * 1 );
+					if ( Data.sd.item[Data.i_MOVE_MP] > 0 ) {
+						Data.AddMp ( Data.sd.item[Data.i_MOVE_MP] * 1 );
 					}
 					string mess = string.Empty;
 					if( Data.Bonus_DamageCount == 0 ){
@@ -167,16 +167,16 @@ public class EventRoot : MonoBehaviour {
 							Data.ui.SetEquip ();
 							string mess = Data.csv_item [id].NAME;
 
-							if ( Data.EQ_EXP2 [0] == Data.sd.item [(byte)id] ) {
+							if ( Data.EQ_EXP2 [0] == Data.sd.item [id] ) {
 								mess += " を極めた！";
 							}
-							if ( Data.EQ_EXP2 [1] == Data.sd.item [(byte)id] ) {
+							if ( Data.EQ_EXP2 [1] == Data.sd.item [id] ) {
 								mess += " をさらに極めた！";
 							}
-							if ( Data.EQ_EXP2 [2] == Data.sd.item [(byte)id] ) {
+							if ( Data.EQ_EXP2 [2] == Data.sd.item [id] ) {
 								mess += " を限界まで極めた！";
 							}
-							if ( Data.EQ_EXP2 [3] == Data.sd.item [(byte)id] ) {
+							if ( Data.EQ_EXP2 [3] == Data.sd.item [id] ) {
 								mess += " を極限まで極めた！";
 							}
 							if ( Data.csv_item [id].TYPE < 10 ) {
@@ -207,7 +207,7 @@ public class EventRoot : MonoBehaviour {
 									if( Data.nEnemyLast == 20 || Data.nEnemyLast == 40 ){
 										step = 8;
 									}
-									else if( is_Boss != 1 && UnityEngine.Random.Range(0,1000) < 250 + Data.sd.item[206] * 40 ){
+									else if( is_Boss != 1 && UnityEngine.Random.Range(0,1000) < 250 + Data.sd.item[Data.i_UP_SOUL] * 40 ){
 										step = 8;	//宝箱獲得
 									}
 								}
@@ -223,7 +223,7 @@ public class EventRoot : MonoBehaviour {
 					step2 = 0;
 					Data.player.transform.eulerAngles = new Vector3 ( 20, 0, 0 );
 					
-					iTween.MoveTo ( Data.player, iTween.Hash ( "x", Data.PosX * 16, "y", -Data.PosY * 16, "z", 0, "time", 1.5f, "easetype", iTween.EaseType.easeOutQuart ) );
+					iTween.MoveTo ( Data.player, iTween.Hash ( "x", Data.PosX * Data.CHIP_SIZE, "y", -Data.PosY * Data.CHIP_SIZE, "z", 0, "time", 1.5f, "easetype", iTween.EaseType.easeOutQuart ) );
 					iTween.ScaleTo ( Data.player, iTween.Hash ( "x", 6f, "y", 6f, "z", 6f, "time", 1.5f, "easetype", iTween.EaseType.easeOutQuart ) );
 					iTween.RotateTo ( Data.player, iTween.Hash ( "z", Data.sd.player_rot + 720, "time", 1 ) );
 					
@@ -232,7 +232,7 @@ public class EventRoot : MonoBehaviour {
 					battle_num = 0;
 					Data.playercontroller.time = 1.6f;
 					
-					Vector3 pos = new Vector3 ( Data.PosX * 16, -Data.PosY * 16, 0 );
+					Vector3 pos = new Vector3 ( Data.PosX * Data.CHIP_SIZE, -Data.PosY * Data.CHIP_SIZE, 0 );
 					iTween.MoveTo ( Camera.main.gameObject, iTween.Hash ( "x", pos.x, "y", pos.y + Data.DEF_CAM_Y, "z", Data.DEF_CAM_Z, "time", 1.5f, "easetype", iTween.EaseType.easeOutQuart ) );
 					
 					Data.map.SetActive ( true );
@@ -244,11 +244,11 @@ public class EventRoot : MonoBehaviour {
 					Data.ui.SetArrowImage ( 3 ); //3=field
 					CheckTown ();
 					//現在の場所ではない場合　かつ　踏破したブロックではない  lay2無事に戻すためにも必須。
-					if ( Data.GetFlag ( Data.PosX + Data.PosY * 64 ) == 0 ) {
+					if ( Data.GetFlag ( Data.PosX + Data.PosY * Data.MAP_X ) == 0 ) {
 						Data.sd.move_num++;
-						Data.SetFlag ( Data.PosX + Data.PosY * 64 );
+						Data.SetFlag ( Data.PosX + Data.PosY * Data.MAP_X );
 					}
-					Data.SetFlag ( Data.PosX + Data.PosY * 64 + 4096 );
+					Data.SetFlag ( Data.PosX + Data.PosY * Data.MAP_X + Data.MAP_SIZE );
 					if ( battle_num_max != 0 && battle_num_max != -1 ) {
 						Data.mapdata.update_chip_this ( Data.PosX, Data.PosY );
 					}
@@ -262,7 +262,7 @@ public class EventRoot : MonoBehaviour {
 					if( Data.sd.move_num >= 30 && Data.is_bonus != 1 && Data.Interstitial != -1 ){
 						System.DateTime time0 =new System.DateTime(Data.sd.sub_time);
 						System.DateTime time1 = System.DateTime.Now;
-						if(((time1.Ticks-time0.Ticks)/10000000)>240){
+						if(((time1.Ticks-time0.Ticks)/System.TimeSpan.TicksPerSecond)>240){
 							Data.is_bonus = 2;
 							CheckTown ();
 						}
@@ -294,16 +294,16 @@ public class EventRoot : MonoBehaviour {
 						//連戦情報
 						int rnd = UnityEngine.Random.Range(0,4);
 						if( rnd == 0 ){
-							get_no = 235;
+							get_no = Data.i_HP2;
 						}
 						else if( rnd == 1 ){
-							get_no = 236;
+							get_no = Data.i_MP2;
 						}
 						else if( rnd == 2 ){
-							get_no = 191;
+							get_no = Data.i_STR2;
 						}
 						else if( rnd == 3 ){
-							get_no = 192;
+							get_no = Data.i_DEF2;
 						}
 					}
 					else if(Data.en[Data.nEnemyLast].BMP !=  0	&&	  Data.sd.item[Data.en[Data.nEnemyLast].BMP] == 0	){		//ボス(？)
@@ -377,8 +377,7 @@ public class EventRoot : MonoBehaviour {
 				}
 				break;
 			case 11:																						//熟練度訓練
-				int z = GoldRate_EQ () * 10;
-				Data.sd.gold -= (uint)z;
+				Data.sd.gold -= (uint)(GoldRate_EQ () * 10);
 				Data.ui.SetCoin ();
 				battle_num_max = -1;
 				Data.ui.SetMessage ("装備品の熟練度が上昇", -1);
@@ -485,8 +484,7 @@ public class EventRoot : MonoBehaviour {
 				step = 6;
 				break;
 			case 31:																					//休憩
-				int g = GoldRate();
-				Data.sd.gold -= (uint)g*10;
+				Data.sd.gold -= (uint)GoldRate()*10;
 				Data.AddHp ( 9999 );
 				Data.AddMp ( 9999 );
 				Data.AddSp ( 99999 );
@@ -494,7 +492,7 @@ public class EventRoot : MonoBehaviour {
 				Data.ui.SetHpBar(0);
 				Data.ui.SetGem();
 				Data.ui.SetMessage("マップアイコンが更新", -1);
-				Random.seed = Data.sd.randam_seed = (int)System.Environment.TickCount;
+				Random.seed = Data.sd.randam_seed = System.Environment.TickCount;
 				SetMapChipSUB ();
 				break;
 			case 32:																					//色塗替え
@@ -502,19 +500,19 @@ public class EventRoot : MonoBehaviour {
 				
 				short color =Data.mapdata.layer2_old.Get ( Data.PosX, Data.PosY );
 				color -= 448;
-				for (i=0; i<4096 ; i++) {
-					mapchip = Data.mapdata.layer2_old.Get ( i%64, i/64 );
+				for (i=0; i<Data.MAP_SIZE ; i++) {
+					mapchip = Data.mapdata.layer2_old.Get ( i%Data.MAP_X, i/Data.MAP_X );
 					mapchip -= 448;
 					if( mapchip == color ){
-						if( Data.GetFlag ( i ) == 1 && Data.mapdata.layer2.Get ( i%64, i/64 ) != 389 ){
-							Data.ResetFlag ( 4096 + i );
+						if( Data.GetFlag ( i ) == 1 && Data.mapdata.layer2.Get ( i%Data.MAP_X, i/Data.MAP_X ) != 389 ){
+							Data.ResetFlag ( Data.MAP_SIZE + i );
 						}
 					}
 				}
 				Data.SetFlag( 8192 + 100 + color );
 				Data.sd.crystal_num ++;
 				Sound.PlaySe("clier",-1);
-				Random.seed = Data.sd.randam_seed = (int)System.Environment.TickCount;
+				Random.seed = Data.sd.randam_seed = System.Environment.TickCount;
 				SetMapChipSUB ();
 				Data.ui.SetMessage("マップ上のアイコンが更新", -1);
 				break;
@@ -522,9 +520,9 @@ public class EventRoot : MonoBehaviour {
 				Data.is_state = STATE.EVENT_1;
 				Data.PosX = Data.sd.mapx_cp;
 				Data.PosY = Data.sd.mapy_cp;
-				Data.player.transform.position = new Vector3 ( Data.PosX * 16, -Data.PosY * 16, 0 );
+				Data.player.transform.position = new Vector3 ( Data.PosX * Data.CHIP_SIZE, -Data.PosY * Data.CHIP_SIZE, 0 );
 				Data.player.transform.localScale = new Vector3 ( 3, 3, 3 );
-				Camera.main.gameObject.transform.position = new Vector3 ( Data.PosX * 16, -Data.PosY * 16 + Data.DEF_CAM_Y, Data.DEF_CAM_Z );
+				Camera.main.gameObject.transform.position = new Vector3 ( Data.PosX * Data.CHIP_SIZE, -Data.PosY * Data.CHIP_SIZE + Data.DEF_CAM_Y, Data.DEF_CAM_Z );
 				Data.map.SetActive ( true );
 				Data.nEnemyCountMAX = 0;
 				wait = 0;
@@ -591,7 +589,7 @@ public class EventRoot : MonoBehaviour {
 				Data.PosX_old = Data.PosX = Data.sd.mapx;
 				Data.PosY_old = Data.PosY = Data.sd.mapy;
 				Data.player.transform.position = new Vector3 ( Data.PosX * 16, -Data.PosY * 16, 0 );		//移動
-				Camera.main.gameObject.transform.position = new Vector3 ( Data.PosX * 16, -Data.PosY * 16+Data.DEF_CAM_Y, -5 );
+				Camera.main.gameObject.transform.position = new Vector3 ( Data.PosX * Data.CHIP_SIZE, -Data.PosY * Data.CHIP_SIZE+Data.DEF_CAM_Y, -5 );
 				Data.eventroot.SetMapChipSUB ();
 				Data.ui.SetEquip ();
 				Data.ui.SetEquip ();
@@ -602,7 +600,7 @@ public class EventRoot : MonoBehaviour {
 				Data.playercontroller.Equip(-1);
 				break;
 			case 56:
-				string lin = "https://twitter.com/RentaTia";
+				string url = "https://twitter.com/RentaTia";
 				string text = "『"+Data.csv_ev[Data.sd.etc_int[0]].mess+"』\n";
 				text = text.Replace("nn"," ");	//nnを空白に
 				text +=	"HP "+Data.sd.maxhp+"："+
@@ -612,7 +610,7 @@ public class EventRoot : MonoBehaviour {
 				text +=	"踏破 "+Data.sd.move_num+"：";
 				text +=	"討伐 "+Data.sd.break_num+"\n";
 				text +=	"【心鎧リコレクト】";
-				SocialConnector.Share(text,lin,null);
+				SocialConnector.Share(text,url,null);
 				break;
 			case 57:
 				Application.OpenURL("https://play.google.com/store/apps/details?id=com.rentatia.soularmorrecollect");
@@ -679,7 +677,7 @@ public class EventRoot : MonoBehaviour {
 					}
 				}
 			}
-			if ( Data.GetFlag ( Data.PosX + Data.PosY * 64 ) == 0 ) {
+			if ( Data.GetFlag ( Data.PosX + Data.PosY * Data.MAP_X ) == 0 ) {
 				Data.playercontroller.time = 0.8f;
 			}
 		} else if (mapnum == 391) {										//背景、物語
@@ -734,7 +732,7 @@ public class EventRoot : MonoBehaviour {
 				if( Data.sd.move_num >= 30 && Data.is_bonus != 1 && Data.Interstitial != -1 ){
 					System.DateTime time0 =new System.DateTime(Data.sd.sub_time);
 					System.DateTime time1 = System.DateTime.Now;
-					if(((time1.Ticks-time0.Ticks)/10000000)>240){
+					if(((time1.Ticks-time0.Ticks)/System.TimeSpan.TicksPerSecond)>240){
 						Data.is_bonus = 2;
 						CheckTown ();
 					}
@@ -757,11 +755,11 @@ public class EventRoot : MonoBehaviour {
 				//踏んでいない、かつベースキャンプ設定もされていない、かつお宝の場所ではない
 				bool noFirst = true;
 				int mapchip = 0;
-				for (int i=0; i<4096 ; i++) {										
-					mapchip = Data.mapdata.layer2_old.Get ( i%64, i/64 );
+				for (int i=0; i<Data.MAP_SIZE ; i++) {										
+					mapchip = Data.mapdata.layer2_old.Get ( i%Data.MAP_X, i/Data.MAP_X );
 					mapchip -= 448;
 					if( mapchip == color ){			
-						if( Data.GetFlag( i ) == 0 && Data.GetFlag( i+4096 ) == 0){
+						if( Data.GetFlag( i ) == 0 && Data.GetFlag( i+Data.MAP_SIZE ) == 0){
 							noFirst = false;
 							break;
 						}
@@ -774,46 +772,40 @@ public class EventRoot : MonoBehaviour {
 					Data.ui.SetMessage ( "今は何も起きない", -1 );
 				}
 			} else if (mapnum == 417 || mapnum == 418) {						//踏むとお金が獲得できる
-				Vector3 pos2 = new Vector3 ( Data.PosX * 16, -Data.PosY * 16, 0 );
+				Vector3 pos2 = new Vector3 ( Data.PosX * Data.CHIP_SIZE, -Data.PosY * Data.CHIP_SIZE, 0 );
 				if( mapnum == 418 ){
-					color = GoldRate ()*14*(100+Data.sd.item[203]*5)/100;													//お金を拾ってくる
+					color = GoldRate ()*14*(100+Data.sd.item[Data.i_MAP_BOX]*5)/100;													//お金を拾ってくる
 				}
 				else{
-					color = GoldRate ()*7*(100+Data.sd.item[204]*5)/100;													//お金を拾ってくる
+					color = GoldRate ()*7*(100+Data.sd.item[Data.i_MAP_GOLD]*5)/100;													//お金を拾ってくる
 				}
 				Data.sd.gold += (uint)color;
 				Data.ui.SetCoin ();
 				Sound.PlaySe ( "money",-1 );
 				StartCoroutine ( Data.EffectSetRnd ( EFF_MOVE.GOLD_GET, 0,pos2, 0.0f, 3.0f, Vector3.one * 10 , 360) );
 				Data.playercontroller.time = 0.75f;
-				string text ;
-				text = "お金を"+color.ToString()+"入手した";
-				Data.ui.SetMessage(text , -1);
+				Data.ui.SetMessage("お金を"+color.ToString()+"入手した" , -1);
 
 			} else if (mapnum == 424) {											//踏むとＨＰが回復する
-				Vector3 pos2 = new Vector3 ( Data.PosX * 16, -Data.PosY * 16, 0 );
+				Vector3 pos2 = new Vector3 ( Data.PosX * Data.CHIP_SIZE, -Data.PosY * Data.CHIP_SIZE, 0 );
 				Data.effectroot.PlayEff_Bounsu ( pos2, mapnum );
 				color = Data.sd.maxhp / 6;
-				if ( Data.sd.item [201] != 0 ) {
-					color += Data.sd.item [201] * 5;
+				if ( Data.sd.item [Data.i_MAP_HP] != 0 ) {
+					color += Data.sd.item [Data.i_MAP_HP] * 5;
 				}													//ＨＰを回復する
 				Data.AddHp ( color );
-				string text ;
-				text = "ＨＰが"+color.ToString()+"回復した";
-				Data.ui.SetMessage(text , -1);		
+				Data.ui.SetMessage("ＨＰが"+color.ToString()+"回復した" , -1);		
 				Data.playercontroller.time = 0.75f;
 				Sound.PlaySe ( "heal",-1 );
 			} else if (mapnum == 423) {											//踏むとＭＰ回復する
-				Vector3 pos2 = new Vector3 ( Data.PosX * 16, -Data.PosY * 16, 0 );
+				Vector3 pos2 = new Vector3 ( Data.PosX * Data.CHIP_SIZE, -Data.PosY * Data.CHIP_SIZE, 0 );
 				Data.effectroot.PlayEff_Bounsu ( pos2, mapnum );
 				color = Data.sd.maxmp / 4;
-				if ( Data.sd.item [202] != 0 ) {
-					color += Data.sd.item [202] * 5;
+				if ( Data.sd.item [Data.i_MAP_MP] != 0 ) {
+					color += Data.sd.item [Data.i_MAP_MP] * 5;
 				}													//ＭＰを回復する
 				Data.AddMp ( color );
-				string text ;
-				text = "ＭＰが"+color.ToString()+"回復した";
-				Data.ui.SetMessage(text , -1);		
+				Data.ui.SetMessage("ＭＰが"+color.ToString()+"回復した" , -1);		
 				Data.playercontroller.time = 0.75f;
 				Sound.PlaySe ( "heal",-1 );
 			}
@@ -883,7 +875,7 @@ public class EventRoot : MonoBehaviour {
 	//動作イベントに進む
 	public void GoEvent(int no) {
 		evno = no;
-		Vector3 pos = new Vector3 ( Data.PosX * 16, -Data.PosY * 16, 0 );
+		Vector3 pos = new Vector3 ( Data.PosX * Data.CHIP_SIZE, -Data.PosY * Data.CHIP_SIZE, 0 );
 		next_ok = false;
 		//戦闘
 		if ( Data.csv_ev [no].TYPE == 'e' ) {
@@ -919,9 +911,9 @@ public class EventRoot : MonoBehaviour {
 			if (Data.csv_ev [no].OBJ.Length >= 1) {
 				if (Data.csv_ev [no].OBJ [0] >= 140 ) {
 					for (int i = 0; i < Data.csv_ev [no].OBJ.Length; i++) {
-						GameObject a1;
-						a1 = Instantiate ( Resources.Load ( "Enemys/mon0" ), pos + new Vector3 ( 0, 0.5f, 0 ) , Quaternion.identity ) as GameObject;
-						Data.Enemy [Data.nEnemyCount] = a1.GetComponent<BlockRoot> ();
+						GameObject enemy_obj;
+						enemy_obj = Instantiate ( Resources.Load ( "Enemys/mon0" ), pos + new Vector3 ( 0, 0.5f, 0 ) , Quaternion.identity ) as GameObject;
+						Data.Enemy [Data.nEnemyCount] = enemy_obj.GetComponent<BlockRoot> ();
 						Data.Enemy [Data.nEnemyCount].StartID ( Data.csv_ev [no].OBJ [i], Data.nEnemyCount );
 						Data.nEnemyCount++;
 					}
@@ -933,9 +925,9 @@ public class EventRoot : MonoBehaviour {
 						if (i != 0 && rnd > 1) {
 							rndno -= 20;
 						}
-						GameObject a1;
-						a1 = Instantiate ( Resources.Load ( "Enemys/mon0" ), pos + new Vector3 ( 0, 0.5f, 0 ), Quaternion.identity ) as GameObject;
-						Data.Enemy [Data.nEnemyCount] = a1.GetComponent<BlockRoot> ();
+						GameObject enemy_obj;
+						enemy_obj = Instantiate ( Resources.Load ( "Enemys/mon0" ), pos + new Vector3 ( 0, 0.5f, 0 ), Quaternion.identity ) as GameObject;
+						Data.Enemy [Data.nEnemyCount] = enemy_obj.GetComponent<BlockRoot> ();
 						Data.Enemy [Data.nEnemyCount].StartID ( rndno, Data.nEnemyCount );
 						Data.nEnemyCount++;
 					}
@@ -953,9 +945,9 @@ public class EventRoot : MonoBehaviour {
 						} else {
 							rnd3 = Data.csv_ev [no].OBJ [rnd2];
 						}
-						GameObject a1;
-						a1 = Instantiate ( Resources.Load ( "Enemys/mon0" ), pos + new Vector3 ( 0, 0.5f, 0 ), Quaternion.identity ) as GameObject;
-						Data.Enemy [Data.nEnemyCount] = a1.GetComponent<BlockRoot> ();
+						GameObject enemy_obj;
+						enemy_obj = Instantiate ( Resources.Load ( "Enemys/mon0" ), pos + new Vector3 ( 0, 0.5f, 0 ), Quaternion.identity ) as GameObject;
+						Data.Enemy [Data.nEnemyCount] = enemy_obj.GetComponent<BlockRoot> ();
 						Data.Enemy [Data.nEnemyCount].StartID ( rnd3, Data.nEnemyCount );
 						Data.nEnemyCount++;
 					}
@@ -991,15 +983,15 @@ public class EventRoot : MonoBehaviour {
 				}
 			}
 			else if(Data.nEnemyCount == 3){
-				float rnd9 = 0.18f;	//一番目との高低差
-				float rnd8 = -1;	//二、三番目の高低差
+				float first_y = 0.18f;	//一番目との高低差
+				float side_y = -1;	//二、三番目の高低差
 				if(UnityEngine.Random.Range ( 0, 2 ) == 0){		//上一中二三
-					rnd9 = -1.0f;
-					rnd8 = 0.18f;
+					first_y = -1.0f;
+					side_y = 0.18f;
 				}
-				Data.Enemy[0].transform.position += new Vector3(0	,rnd9,0)*a;
-				Data.Enemy[1].transform.position += new Vector3(-1.10f,rnd8,0)*a;
-				Data.Enemy[2].transform.position += new Vector3(1.10f,rnd8,0)*a;
+				Data.Enemy[0].transform.position += new Vector3(0	,first_y,0)*a;
+				Data.Enemy[1].transform.position += new Vector3(-1.10f,side_y,0)*a;
+				Data.Enemy[2].transform.position += new Vector3(1.10f,side_y,0)*a;
 				
 			}
 			else if( Data.nEnemyCount == 4 ){
@@ -1046,7 +1038,7 @@ public class EventRoot : MonoBehaviour {
 			}
 
 			string str = r.ToString();
-			str = "BG_Battle/BG_" + str.PadLeft (2, '0').ToString ();
+			str = "BG_Battle/BG_" + str.PadLeft (2, '0');
 			mySpriteRenderer.sprite = Resources.Load<Sprite>(str);
 
 			iTween.MoveTo ( Battle_BackBmp, iTween.Hash ( "x", 0, "y", 0, "z", range * 0.1f, "isLocal", true, "time", 1.5f, "easetype", iTween.EaseType.easeOutQuart ) );
@@ -1069,15 +1061,15 @@ public class EventRoot : MonoBehaviour {
 			if ( Data.csv_item [itemno].TYPE < 30 && (Data.sd.item[itemno] != 0)) {	//２個以上
 				int rnd = UnityEngine.Random.Range ( 0, 4 );
 				if ( rnd == 0 ) {
-					itemno = 235;
+					itemno = Data.i_HP2;
 				} else if ( rnd == 1 ) {
-					itemno = 236;
+					itemno = Data.i_MP2;
 					
 				} else if ( rnd == 2 ) {
-					itemno = 191;
+					itemno = Data.i_STR2;
 					
 				} else if ( rnd == 3 ) {
-					itemno = 192;
+					itemno = Data.i_DEF2;
 					
 				}
 			}
@@ -1093,27 +1085,27 @@ public class EventRoot : MonoBehaviour {
 		}
 		//文章
 		else if (Data.csv_ev [no].TYPE == 't') {
-			string aa = Data.csv_ev [no].mess;					//メッセージ
-			aa = aa.Replace ( "nn", "\n" );						//改行置き換え
+			string mess = Data.csv_ev [no].mess;					//メッセージ
+			mess = mess.Replace ( "nn", "\n" );						//改行置き換え
 			if ( Data.csv_ev [no].X_CHIP != -1 ) {  //背景設定		踏んだブロックになる
 				Data.mapdata.update_chip_this ( Data.PosX, Data.PosY );
 			}
 			
 			int gold0 = 0;
 			
-			if( aa[0] == 's' ){
-				switch( aa[1] ){
+			if( mess[0] == 's' ){
+				switch( mess[1] ){
 				case '0':
 					gold0 = GoldRate ()*10;											//宿屋
-					aa = gold0 + "Gで休憩しますか？\n(マップアイコンも更新)";
+					mess = gold0 + "Gで休憩しますか？\n(マップアイコンも更新)";
 					break;
 				case '1':
 					gold0 = GoldRate_EQ () * 10;									//訓練
-					aa = gold0 + "Gで訓練しますか？\n(装備品の熟練度が上昇)";
+					mess = gold0 + "Gで訓練しますか？\n(装備品の熟練度が上昇)";
 					break;
 				}
 			}
-			if ( aa [0] == 'g' ) {		//文字送りが遅い
+			if ( mess [0] == 'g' ) {		//文字送りが遅い
 				//メッセージ調整
 				next_ok = false;
 				Data.ui.nestFace = Data.csv_ev [evno].NO;
@@ -1124,7 +1116,7 @@ public class EventRoot : MonoBehaviour {
 				wait = 0;
 				step2 = 0;
 				wait_max = 2;
-			} else if ( aa [0] == 'c' ) {	//停止
+			} else if ( mess [0] == 'c' ) {	//停止
 				Data.ui.SetMessage ( null, 0 );
 				NextEvent ( -1 );
 			} else {					//i normal
@@ -1137,33 +1129,33 @@ public class EventRoot : MonoBehaviour {
 				}
 				if ( Data.csv_ev [no].ZOOM == 3 ) {			//テキストそのまま
 					Data.ui.nestFace = Data.csv_ev [evno].NO;
-					Data.ui.SetMessage ( aa, 0 );
+					Data.ui.SetMessage ( mess, 0 );
 				} else if ( Data.csv_ev [no].ZOOM == 2 ) {	//テキスト遅くなる
 					Data.ui.MessageSlow = true;
 					Data.ui.nestFace = Data.csv_ev [evno].NO;
-					Data.ui.SetMessage ( aa, 0 );
+					Data.ui.SetMessage ( mess, 0 );
 				} else if ( Data.csv_ev [no].ZOOM == 1 ) {	//テキストのみ最前に表示
-					Data.ui.SetMessage ( aa, -2 );
+					Data.ui.SetMessage ( mess, -2 );
 
 				} else if ( Data.csv_ev [no].ZOOM != 0 ) {
 					Data.ui.nestFace = 0;
-					Data.ui.SetMessage ( aa, 0 );
+					Data.ui.SetMessage ( mess, 0 );
 					Data.ui.MessageSlow = true;
 					step = 24;
 					wait = 0;
 					step2 = 0;
-					wait_max = (float)Data.csv_ev [no].ZOOM*0.1f;
+					wait_max = Data.csv_ev [no].ZOOM*0.1f;
 					next_ok = false;
 					if (Data.csv_ev [no].ZOOM == 99) 		//オープニング演出
 					{
-						Data.SetFlag ( Data.PosX + Data.PosY * 64 );
-						Data.SetFlag ( Data.PosX + Data.PosY * 64 + 4096 );
+						Data.SetFlag ( Data.PosX + Data.PosY * Data.MAP_X );
+						Data.SetFlag ( Data.PosX + Data.PosY * Data.MAP_X + Data.MAP_SIZE );
 						Data.save();
 						Data.ResetFlag ( 8345 );//エンディングリセット
 					}
 				} else {
 					Data.ui.nestFace = Data.csv_ev [evno].NO;
-					Data.ui.SetMessage ( aa, 0 );
+					Data.ui.SetMessage ( mess, 0 );
 				}
 			}
 
@@ -1207,22 +1199,22 @@ public class EventRoot : MonoBehaviour {
 		}
 		//会話はメッセージウィンドウを表示しない
 		else if (Data.csv_ev [no].TYPE == 'H') {
-			string aa = Data.csv_ev [no].mess;					//メッセージ
-			aa = aa.Replace ( "nn", "\n" );						//改行置き換え
+			string mess = Data.csv_ev [no].mess;					//メッセージ
+			mess = mess.Replace ( "nn", "\n" );						//改行置き換え
 			int itemno = Data.csv_ev [no].NO;
 			next_ok = true;
 			Data.playercontroller.time = 1.5f;
-			Data.ui.SetMessage ( aa, itemno+400 );							
+			Data.ui.SetMessage ( mess, itemno+400 );							
 			evno = 0;
 			Data.is_state = STATE.EVENT_1;
 		}
 		else if ( Data.csv_ev [no].TYPE == 'K' || Data.csv_ev [no].TYPE == 'H' ) {
-			string aa = Data.csv_ev [no].mess;					//メッセージ
-			aa = aa.Replace ( "nn", "\n" );						//改行置き換え
+			string mess = Data.csv_ev [no].mess;					//メッセージ
+			mess = mess.Replace ( "nn", "\n" );						//改行置き換え
 			if ( Data.csv_ev [no].TYPE == 'H' ) {					//起こし
-				Data.ui.SetMessage ( aa, -5 );
+				Data.ui.SetMessage ( mess, -5 );
 			} else {
-				Data.ui.SetMessage ( aa, -4 );
+				Data.ui.SetMessage ( mess, -4 );
 			}
 		}
 		//動作表現
@@ -1356,7 +1348,7 @@ public class EventRoot : MonoBehaviour {
 					Data.mapdata.update_chip_this ( Data.PosX, Data.PosY );
 					
 				} else {
-					if( is_Boss != 1 && UnityEngine.Random.Range(0,1000) < 200 + Data.sd.item[206] * 40 ){
+					if( is_Boss != 1 && UnityEngine.Random.Range(0,1000) < 200 + Data.sd.item[Data.i_UP_SOUL] * 40 ){
 						step = 8;	//宝箱獲得
 					}
 					else{
@@ -1461,17 +1453,16 @@ public class EventRoot : MonoBehaviour {
 
 	
 	public void SetMapChipSUB(){
-		int a = 0;
-		int b = 0;
+		int x = 0;
+		int y = 0;
 		UnityEngine.Random.seed = Data.sd.randam_seed;
-		a = 0;
-		while ( a < 64 ) {
-			b = 0;
-			while ( b < 64 ) {
-				Data.mapdata.layer2.Set ( a, b, Data.mapdata.layer2_old.Get ( a, b ) );
-				b = b + 1;
+		while ( x < Data.MAP_X ) {
+			y = 0;
+			while ( y < Data.MAP_Y ) {
+				Data.mapdata.layer2.Set ( x, y, Data.mapdata.layer2_old.Get ( x, y ) );
+				y = y + 1;
 			}
-			a = a + 1;
+			x = x + 1;
 		}
 		for( int i = 0 ; i<Data.csv_ev.Length; i ++ ){
 			if ( Data.csv_ev [i].TYPE != 'X'  && Data.csv_ev [i].TYPE != 'K'  && Data.csv_ev [i].TYPE != 'H'  && Data.csv_ev [i].TYPE != 'B'  && Data.csv_ev [i].TYPE != 't' && Data.csv_ev [i].TYPE != 'W' && Data.csv_ev [i].TYPE != 'C' && Data.csv_ev [i].TYPE != 'S' && Data.csv_ev [i].TYPE != 'T' && Data.csv_ev [i].TYPE != 'E') {
@@ -1500,16 +1491,16 @@ public class EventRoot : MonoBehaviour {
 			} else if ( Data.csv_ev [i].TYPE == 'X') {		//可視化
 				Data.mapdata.layer2.Set ( Data.csv_ev [i].X_CHIP, Data.csv_ev [i].Y_PER, 391 );
 			} else if ( Data.csv_ev [i].TYPE == 'B') {		//可視化
-				if( Data.GetFlag ( Data.csv_ev [i].X_CHIP+Data.csv_ev [i].Y_PER*64 ) != 1 ){
+				if( Data.GetFlag ( Data.csv_ev [i].X_CHIP+Data.csv_ev [i].Y_PER*Data.MAP_X ) != 1 ){
 					Data.mapdata.layer2.Set ( Data.csv_ev [i].X_CHIP, Data.csv_ev [i].Y_PER, 419 );
 				}
 			} else if ( Data.csv_ev [i].TYPE == 't' ) {
 				if( Data.csv_ev [i].GET_FLAG > 0 && Data.csv_ev [i].SET_FLAG > 0 && Data.GetFlag ( 8192 + Data.csv_ev [i].GET_FLAG ) == 1 ){
-					Data.ResetFlag ( Data.csv_ev [i].X_CHIP + Data.csv_ev [i].Y_PER * 64 );
+					Data.ResetFlag ( Data.csv_ev [i].X_CHIP + Data.csv_ev [i].Y_PER * Data.MAP_X );
 				}
 				if( Data.csv_ev [i].SUB != 0 && 
 				    Data.mapdata.layer2.Get ( Data.csv_ev [i].X_CHIP, Data.csv_ev [i].Y_PER ) >= 448 && 
-				    Data.GetFlag ( Data.csv_ev [i].X_CHIP + Data.csv_ev [i].Y_PER * 64 ) != 1
+				    Data.GetFlag ( Data.csv_ev [i].X_CHIP + Data.csv_ev [i].Y_PER * Data.MAP_X ) != 1
 				    ){					//状態：未踏破
 					Data.mapdata.layer2.Set ( Data.csv_ev [i].X_CHIP, Data.csv_ev [i].Y_PER, 385 );
 				}
@@ -1517,24 +1508,24 @@ public class EventRoot : MonoBehaviour {
 		}
 		
 		for ( int i = UnityEngine.Random.Range(0,3); i < 1024; i+=2 ) {			//特殊マップ
-			a = i%64;
-			b = (i+(i/64*3))%64;
-			if ( (Data.mapdata.layer.Get ( a, b )-1)%32 < 18 ) {	//崖部分にはイベント無し
-				if ( Data.mapdata.layer2.Get ( a, b ) >= 447 ) { //下位置は描画してはいけない、他の地面系も
+			x = i%64;
+			y = (i+(i/64*3))%64;
+			if ( (Data.mapdata.layer.Get ( x, y )-1)%32 < 18 ) {	//崖部分にはイベント無し
+				if ( Data.mapdata.layer2.Get ( x, y ) >= 447 ) { //下位置は描画してはいけない、他の地面系も
 					int rnd1 = UnityEngine.Random.Range ( 0, 1000 );
-					if ( Data.GetFlag ( 4096 + a + b * 64 ) == 0 ) {				//未踏破
+					if ( Data.GetFlag ( Data.MAP_SIZE + x + y * Data.MAP_X ) == 0 ) {				//未踏破
 						if ( rnd1 < 150 ) {
-							Data.mapdata.layer2.Set ( a, b, 424 );						//HP「高」
+							Data.mapdata.layer2.Set ( x, y, 424 );						//HP「高」
 						} else if ( rnd1 < 300 ) {
-							Data.mapdata.layer2.Set ( a, b, 423 );						//MP「中」
+							Data.mapdata.layer2.Set ( x, y, 423 );						//MP「中」
 						} else if ( rnd1 < 500 ) {
-							Data.mapdata.layer2.Set ( a, b, 417 );						//通貨「高」
+							Data.mapdata.layer2.Set ( x, y, 417 );						//通貨「高」
 						} else if ( rnd1 < 600 ) {
-							Data.mapdata.layer2.Set ( a, b, 418 );						//通貨「低」
+							Data.mapdata.layer2.Set ( x, y, 418 );						//通貨「低」
 						} else if ( rnd1 < 800 ) {
-							Data.mapdata.layer2.Set ( a, b, 386 );						//免除「中」
+							Data.mapdata.layer2.Set ( x, y, 386 );						//免除「中」
 						} else if ( rnd1 < 1001 ) {
-							Data.mapdata.layer2.Set ( a, b, 387 );						//免除「低」
+							Data.mapdata.layer2.Set ( x, y, 387 );						//免除「低」
 						}
 					}
 				}
@@ -1547,13 +1538,13 @@ public class EventRoot : MonoBehaviour {
 	///ゲーム内で使われているお金関連の計算式一覧
 	
 	public int GoldRate(){										//最低レートを100にしたい
-		int event_no = (Data.sd.event_num/2)+1+(Data.sd.etc[0]*10);		//31/2+1 = 16
-		return event_no+(int)(Mathf.Pow(1+event_no,2.5f));	
+		int base_lv = (Data.sd.event_num/2)+1+(Data.sd.etc[0]*10);		//31/2+1 = 16
+		return base_lv+(int)(Mathf.Pow(1+base_lv,2.5f));	
 	}
 	
 	public int GoldRate_EQ(){
-		int event_no = (int)( Data.sd.lvup_num/6 )+ 4;
-		return event_no+(int)(Mathf.Pow(1+ event_no,2.2f));
+		int base_lv = (int)( Data.sd.lvup_num/6 )+ 4;
+		return base_lv+(int)(Mathf.Pow(1+ base_lv,2.2f));
 	}
 	
 	//宿屋のイベント
@@ -1569,14 +1560,13 @@ public class EventRoot : MonoBehaviour {
 				Data.ui.SetMessage("HP/MP/バーストが回復した" , -3);
 			}
 			else if( Data.is_bonus == 1 ){	//支援機ＭＥＫＯタイプ
-				Vector3 pos = new Vector3 ( Data.PosX * 16, -Data.PosY * 16, 0 );
+				Vector3 pos = new Vector3 ( Data.PosX * Data.CHIP_SIZE, -Data.PosY * Data.CHIP_SIZE, 0 );
 				int ban_timeF = 300;
-				int ban_time = (int)((System.DateTime.Now.Ticks-Data.sd.neko_time) / 10000000 / ban_timeF)+1;
+				int ban_time = (int)((System.DateTime.Now.Ticks-Data.sd.neko_time) / System.TimeSpan.TicksPerSecond / ban_timeF)+1;
 				if( ban_time > 40 ){
 					ban_time = 40;
 				}
-				int getgold = 0;
-				getgold = ban_time*GoldRate()*15*(100+Data.sd.item[213]*5)/1500 +1;
+				int getgold = ban_time*GoldRate()*15*(100+Data.sd.item[Data.i_BONUS1]*5)/1500 +1;
 				Data.sd.neko_time = System.DateTime.Now.Ticks;
 				Data.sd.gold += (uint)getgold;
 				Data.ui.SetCoin ();
@@ -1586,9 +1576,8 @@ public class EventRoot : MonoBehaviour {
 				Data.ui.SetMessage("お金を"+getgold+"G 拾ってきた！" , -3);	
 			}
 			else{							//支援機【金貨】タイプ
-				Vector3 pos = new Vector3 ( Data.PosX * 16, -Data.PosY * 16, 0 );
-				int getgold = 0;
-				getgold = GoldRate ()*10*(100+Data.sd.item[214]*5)/100;
+				Vector3 pos = new Vector3 ( Data.PosX * Data.CHIP_SIZE, -Data.PosY * Data.CHIP_SIZE, 0 );
+				int getgold = GoldRate ()*10*(100+Data.sd.item[Data.i_BONUS2]*5)/100;
 				Data.sd.sub_time = System.DateTime.Now.Ticks;
 				Data.sd.gold += (uint)getgold;
 				Data.ui.SetCoin ();
@@ -1607,9 +1596,9 @@ public class EventRoot : MonoBehaviour {
 			Data.save ();
 		}
 		else if ( Data.is_shop || Data.is_quest ) {
-			int event_no = GoldRate () * 10;
-			if ( event_no > Data.sd.gold ) {
-				Data.ui.SetMessage ( "休憩には" + event_no + "G必要です", -1 );
+			int cost = GoldRate () * 10;
+			if ( cost > Data.sd.gold ) {
+				Data.ui.SetMessage ( "休憩には" + cost + "G必要です", -1 );
 			} else {
 				Data.eventroot.DirectEvent ( 2 );
 			}
