@@ -117,7 +117,7 @@ public class Data : MonoBehaviour
     static public float fCameraQuakeTime = 0.0f;
     static public Vector3 fCameraQuakeVec = Vector3.zero;
     static public int getgold = 0;
-    static public float Bonus_BattleTime = 00.0f;
+    static public float Bonus_BattleTime = 0.0f;
     static public int Bonus_DamageCount = 0;
     static public int Bonus_UseSkill = 0;
 
@@ -229,7 +229,7 @@ public class Data : MonoBehaviour
 	public static byte GetFlag(int pos)
 	{
 		if ((pos >= FLAG_MAX)||(pos<0)) return 2;
-		return (byte)(((int)sd.map_flag[pos >> 3] >> (pos & 7)) & 1);
+		return (byte)((sd.map_flag[pos >> 3] >> (pos & 7)) & 1);
 	}
 
 
@@ -255,7 +255,7 @@ public class Data : MonoBehaviour
         sol = Camera.main.gameObject.GetComponent<UnityStandardAssets.ImageEffects.ScreenOverlay>();
         Enemy = new BlockRoot[8];
         EQ_EXP = new byte[] { 2, 28, 60, 60, 60 };
-        EQ_EXP2 = new byte[] { 30, 90, 150, i_HP_SKIL, 255 };
+        EQ_EXP2 = new byte[] { 30, 90, 150, 210, 255 };
 
         e0 = new byte[4];
 
@@ -332,15 +332,15 @@ public class Data : MonoBehaviour
                 (buf2[0] == "\t") ||
                 (buf2[0] == " ")) continue;
 
-            csv_ev[j].TYPE = (char)buf2[0][0];
-            csv_ev[j].X_CHIP = (int)int.Parse(buf2[1]);
-            csv_ev[j].Y_PER = (byte)byte.Parse(buf2[2]);
-            csv_ev[j].SET_FLAG = (byte)byte.Parse(buf2[3]);
-            csv_ev[j].GET_FLAG = (byte)byte.Parse(buf2[4]);
-            csv_ev[j].SUB = (sbyte)sbyte.Parse(buf2[5]);
-            csv_ev[j].ZOOM = (sbyte)sbyte.Parse(buf2[6]);
-            csv_ev[j].NO = (byte)byte.Parse(buf2[7]);
-            csv_ev[j].mess = (string)buf2[8];
+            csv_ev[j].TYPE = buf2[0][0];
+            csv_ev[j].X_CHIP = int.Parse(buf2[1]);
+            csv_ev[j].Y_PER = byte.Parse(buf2[2]);
+            csv_ev[j].SET_FLAG = byte.Parse(buf2[3]);
+            csv_ev[j].GET_FLAG = byte.Parse(buf2[4]);
+            csv_ev[j].SUB = sbyte.Parse(buf2[5]);
+            csv_ev[j].ZOOM = sbyte.Parse(buf2[6]);
+            csv_ev[j].NO = byte.Parse(buf2[7]);
+            csv_ev[j].mess = buf2[8];
 
             if (buf2.Length >= 9)
             {
@@ -350,7 +350,7 @@ public class Data : MonoBehaviour
                     csv_ev[j].OBJ = new int[a];
                     for (var b = 0; b < a; b++)
                     {
-                        csv_ev[j].OBJ[b] = (int)int.Parse(buf2[9 + b]);
+                        csv_ev[j].OBJ[b] = int.Parse(buf2[9 + b]);
                     }
                 }
             }
@@ -374,20 +374,20 @@ public class Data : MonoBehaviour
                 (buf2[0] == "\t") ||
                 (buf2[0] == " ")) continue;
 
-            short a = (short)short.Parse(buf2[0]);
+            short a = short.Parse(buf2[0]);
 
-            csv_item[a].ICON = (short)short.Parse(buf2[0]);
-            csv_item[a].RANK = (byte)byte.Parse(buf2[1]);
-            csv_item[a].LV = (byte)byte.Parse(buf2[2]);
-            csv_item[a].TYPE = (byte)byte.Parse(buf2[3]);
-            csv_item[a].STR = (byte)byte.Parse(buf2[4]);
-            csv_item[a].DEF = (byte)byte.Parse(buf2[5]);
-            csv_item[a].SPD = (byte)byte.Parse(buf2[6]);
-            csv_item[a].ETC = (byte)byte.Parse(buf2[7]);
-            csv_item[a].SUB_TYPE = (byte)byte.Parse(buf2[8]);
-            csv_item[a].SUB_NUM = (byte)byte.Parse(buf2[9]);
-            csv_item[a].GOLD = (uint)uint.Parse(buf2[10]);
-            csv_item[a].NAME = (string)buf2[11];
+            csv_item[a].ICON = short.Parse(buf2[0]);
+            csv_item[a].RANK = byte.Parse(buf2[1]);
+            csv_item[a].LV = byte.Parse(buf2[2]);
+            csv_item[a].TYPE = byte.Parse(buf2[3]);
+            csv_item[a].STR = byte.Parse(buf2[4]);
+            csv_item[a].DEF = byte.Parse(buf2[5]);
+            csv_item[a].SPD = byte.Parse(buf2[6]);
+            csv_item[a].ETC = byte.Parse(buf2[7]);
+            csv_item[a].SUB_TYPE = byte.Parse(buf2[8]);
+            csv_item[a].SUB_NUM = byte.Parse(buf2[9]);
+            csv_item[a].GOLD = uint.Parse(buf2[10]);
+            csv_item[a].NAME = buf2[11];
 
             j++;
         }
@@ -410,16 +410,16 @@ public class Data : MonoBehaviour
                 (buf2[0] == "\t") ||
                 (buf2[0] == " ")) continue;
 
-            int a = (int)(byte)byte.Parse(buf2[1]);
-            en[a].NAME = (string)buf2[0];
+            int a = byte.Parse(buf2[1]);
+            en[a].NAME = buf2[0];
             en[a].ID = (byte)a;
-            en[a].BMP = (byte)byte.Parse(buf2[2]);
-            en[a].ANIME = (byte)byte.Parse(buf2[3]);
-            en[a].sub1 = (byte)byte.Parse(buf2[4]);
-            en[a].LV = (byte)byte.Parse(buf2[5]);
-            en[a].STR = (byte)byte.Parse(buf2[6]);
-            en[a].DEF = (byte)byte.Parse(buf2[7]);
-            en[a].SIZE = (byte)byte.Parse(buf2[8]);
+            en[a].BMP = byte.Parse(buf2[2]);
+            en[a].ANIME = byte.Parse(buf2[3]);
+            en[a].sub1 = byte.Parse(buf2[4]);
+            en[a].LV = byte.Parse(buf2[5]);
+            en[a].STR = byte.Parse(buf2[6]);
+            en[a].DEF = byte.Parse(buf2[7]);
+            en[a].SIZE = byte.Parse(buf2[8]);
 
             if (buf2.Length >= 9)
             {
@@ -429,18 +429,18 @@ public class Data : MonoBehaviour
                     en[a].MV = new iEnemyMove[ka];
                     for (var ks = 0; ks < ka; ks++)
                     {
-                        en[a].MV[ks].type = (byte)byte.Parse(buf2[9 + ks * 12]);
-                        en[a].MV[ks].speed = (byte)byte.Parse(buf2[10 + ks * 12]);
-                        en[a].MV[ks].maxtime = (byte)byte.Parse(buf2[11 + ks * 12]);
-                        en[a].MV[ks].waittime = (byte)byte.Parse(buf2[12 + ks * 12]);
-                        en[a].MV[ks].conditions = (byte)byte.Parse(buf2[13 + ks * 12]);
-                        en[a].MV[ks].e_type = (byte)byte.Parse(buf2[14 + ks * 12]);
-                        en[a].MV[ks].e_num = (byte)byte.Parse(buf2[15 + ks * 12]);
-                        en[a].MV[ks].e_rot = (byte)byte.Parse(buf2[16 + ks * 12]);
-                        en[a].MV[ks].e_int = (byte)byte.Parse(buf2[17 + ks * 12]);
-                        en[a].MV[ks].e_timing = (byte)byte.Parse(buf2[18 + ks * 12]);
-                        en[a].MV[ks].sub2 = (byte)byte.Parse(buf2[19 + ks * 12]);
-                        en[a].MV[ks].sub3 = (byte)byte.Parse(buf2[20 + ks * 12]);
+                        en[a].MV[ks].type = byte.Parse(buf2[9 + ks * 12]);
+                        en[a].MV[ks].speed = byte.Parse(buf2[10 + ks * 12]);
+                        en[a].MV[ks].maxtime = byte.Parse(buf2[11 + ks * 12]);
+                        en[a].MV[ks].waittime = byte.Parse(buf2[12 + ks * 12]);
+                        en[a].MV[ks].conditions = byte.Parse(buf2[13 + ks * 12]);
+                        en[a].MV[ks].e_type = byte.Parse(buf2[14 + ks * 12]);
+                        en[a].MV[ks].e_num = byte.Parse(buf2[15 + ks * 12]);
+                        en[a].MV[ks].e_rot = byte.Parse(buf2[16 + ks * 12]);
+                        en[a].MV[ks].e_int = byte.Parse(buf2[17 + ks * 12]);
+                        en[a].MV[ks].e_timing = byte.Parse(buf2[18 + ks * 12]);
+                        en[a].MV[ks].sub2 = byte.Parse(buf2[19 + ks * 12]);
+                        en[a].MV[ks].sub3 = byte.Parse(buf2[20 + ks * 12]);
                     }
                 }
             }
@@ -486,7 +486,7 @@ public class Data : MonoBehaviour
 		}
 
 		if(sd.move_num >= 30 && is_bonus == 0){
-			if((System.DateTime.Now.Ticks - sd.neko_time)/10000000 > 300){
+			if((System.DateTime.Now.Ticks - sd.neko_time)/System.TimeSpan.TicksPerSecond > 300){
 				is_bonus = 1;
 			}
         }
@@ -496,9 +496,9 @@ public class Data : MonoBehaviour
     void Update()
     {
         MainTime += Time.deltaTime;
-        Meimetu = (float)Mathf.Cos(MainTime * 3);
-        Meimetu_slow = (float)Mathf.Cos(MainTime * 1);
-        Meimetu_fast = (float)Mathf.Cos(MainTime * 10);
+        Meimetu = Mathf.Cos(MainTime * 3);
+        Meimetu_slow = Mathf.Cos(MainTime * 1);
+        Meimetu_fast = Mathf.Cos(MainTime * 10);
         parSa = 1.0f - (5.0f * Time.deltaTime);
         if (parSa < 0f) parSa = 0.0f;
 
@@ -620,7 +620,7 @@ public class Data : MonoBehaviour
             sd.TownShop = new byte[64, 6];
             sd.TownTalk = new byte[64, 6];
             sd.etc = new byte[16 * 2];
-            sd.etc_int = new int[CHIP_SIZE];
+            sd.etc_int = new int[16];
             sd.equip[0] = 21;
             sd.equip[1] = 105;
             sd.equip[2] = 147;
@@ -756,11 +756,11 @@ public class Data : MonoBehaviour
 
     public static IEnumerator EffectSet(EFF_MOVE move, int userID, Vector3 pos, float rotf, float sclf, int num, float Rot, float Interval, float delay)
     {
-        float Rr = Rot / (float)num;
+        float Rr = Rot / num;
         pos = Data.Enemy[userID].transform.position;
         pos.z = 0f;
-        Vector3 to_player_vec = pos - playercontroller.pos;
-        rotf = Mathf.Atan2(to_player_vec.y, to_player_vec.x) * 57.29578f;
+        Vector3 from_player_vec = pos - playercontroller.pos;
+        rotf = Mathf.Atan2(from_player_vec.y, from_player_vec.x) * Mathf.Rad2Deg;
         rotf = rotf - (Rot - Rr) * 0.5f;
 
         if (delay > 0.0f) yield return new WaitForSeconds(delay);
@@ -802,7 +802,7 @@ public class Data : MonoBehaviour
 
     public static IEnumerator EffectSetPlayer(EFF_MOVE move, int userID, Vector3 pos, float rotf, float sclf, int num, float Rot, float Interval)
     {
-        float Rr = Rot / (float)num;
+        float Rr = Rot / num;
         pos.z = 0f;
         rotf = rotf - (Rot - Rr) * 0.5f;
 
@@ -815,7 +815,7 @@ public class Data : MonoBehaviour
 
     public static IEnumerator EffectSetRnd(EFF_MOVE move, int userID, Vector3 pos, float rotf, float sclf, Vector3 posR, float rotfR, float sclfR = 0f, int num = 1, float Rot = 0f, float Interval = 0f)
     {
-        float Rr = Rot / (float)num;
+        float Rr = Rot / num;
         rotf = rotf - (Rot - Rr) * 0.5f;
 
         for (int i = 0; i < num; i++)

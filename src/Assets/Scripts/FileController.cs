@@ -36,9 +36,6 @@ public class FileController : MonoBehaviour {
 		string base64String = PlayerPrefs.GetString(prefKey);
 		MemoryStream memoryStream = new MemoryStream(System.Convert.FromBase64String(base64String));
 
-		T t;
-		t = (T)binaryFormatter.Deserialize(memoryStream);
-
-		return t;
+		return (T)binaryFormatter.Deserialize(memoryStream);
 	}
 }

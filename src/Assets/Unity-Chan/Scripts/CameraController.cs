@@ -55,7 +55,7 @@ public class CameraController : MonoBehaviour
 			Camera.main.gameObject.transform.position = target_pos;
 		}else if(Data.is_state == STATE.BATTLE || Data.is_state == STATE.BATTLE_END){
 			if(!Data.map.activeSelf){
-				Vector3 cam_pos = new Vector3( Data.PosX * (24 / 1.5f), Data.PosY * (-24 / 1.5f) , Camera.main.gameObject.transform.position.z );
+				Vector3 cam_pos = new Vector3( Data.PosX * Data.CHIP_SIZE, Data.PosY * -Data.CHIP_SIZE , Camera.main.gameObject.transform.position.z );
 				cam_pos.x += Data.fCameraQuakeVec.x * Data.fCameraQuake * Quake;
 				cam_pos.y += Data.fCameraQuakeVec.y * Data.fCameraQuake * Quake - 0.75f;
 				Camera.main.gameObject.transform.position = cam_pos;
