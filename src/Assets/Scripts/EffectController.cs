@@ -6,7 +6,7 @@ public class EffectController : MonoBehaviour
 	public void SetChild(EffectController oya)
 	{
 		this.movetype = EFF_MOVE.NONE;
-		Color white = Color.white;
+		Color color = Color.white;
 		base.transform.position = oya.gameObject.transform.position;
 		base.transform.localScale = oya.gameObject.transform.localScale;
 		base.transform.localEulerAngles = oya.gameObject.transform.localEulerAngles;
@@ -20,7 +20,7 @@ public class EffectController : MonoBehaviour
 		default:
 			this.scale_add = new Vector3(-2f, -2f, 0f);
 			this.flag |= EffFlag.USE_ADD_SCL;
-			white = Color.white;
+			color = Color.white;
 			this.chip_S = 58;
 			this.chip_E = 63;
 			this.lifetime = 0.4f;
@@ -31,7 +31,7 @@ public class EffectController : MonoBehaviour
 		case EFF_MOVE.CHASE2:
 			this.scale_add = new Vector3(-2f, -2f, 0f);
 			this.flag |= EffFlag.USE_ADD_SCL;
-			white = Color.white;
+			color = Color.white;
 			this.chip_S = 32;
 			this.chip_E = 39;
 			this.lifetime = 0.4f;
@@ -42,7 +42,7 @@ public class EffectController : MonoBehaviour
 			this.flag |= (EffFlag.USE_HITEND | EffFlag.USE_HIT);
 			this.scale_add = new Vector3(0.5f, 0.5f, 0f);
 			this.flag |= EffFlag.USE_ADD_SCL;
-			white = Color.white;
+			color = Color.white;
 			this.chip_S = (this.chip_E = 6);
 			this.lifetime = 3f;
 			this.endtime = 0.3f;
@@ -54,7 +54,7 @@ public class EffectController : MonoBehaviour
 			this.scale_add = new Vector3(-1f, -1f, 0f);
 			this.flag |= EffFlag.USE_ADD_SCL;
 			this.scale_add *= UnityEngine.Random.Range(1f, 1.5f);
-			white = Color.white;
+			color = Color.white;
 			this.chip_S = 72;
 			this.chip_E = 79;
 			this.lifetime = (this.endtime = 0.4f);
@@ -83,8 +83,8 @@ public class EffectController : MonoBehaviour
 		this.mySpriteRenderer.enabled = true;
 		this.mySpriteRenderer.sprite = Data.eff_sprites[this.chip_S];
 		this.step = EffectController.STEP.MOVE;
-		white.a = this.alpha;
-		this.mySpriteRenderer.color = white;
+		color.a = this.alpha;
+		this.mySpriteRenderer.color = color;
 	}
 
 	public void SetEffect_color(Vector3 pos, Vector3 rot, Vector3 scl, Color32 color)
@@ -124,7 +124,7 @@ public class EffectController : MonoBehaviour
 			this.breakPow = 100;
 		}
 		this.useID = userID;
-		Color white = Color.white;
+		Color color = Color.white;
 		switch (move)
 		{
 		case EFF_MOVE.NORMAL1:
@@ -340,7 +340,7 @@ public class EffectController : MonoBehaviour
 				this.scale_add *= 0.2f;
 				this.alpha = 0.75f;
 				this.lifetime = 1.5f;
-				white = new Color32(128, byte.MaxValue, 128, byte.MaxValue);
+				color = new Color32(128, byte.MaxValue, 128, byte.MaxValue);
 				this.chip_S = 64;
 				this.chip_E = 69;
 			}
@@ -349,7 +349,7 @@ public class EffectController : MonoBehaviour
 				scl *= 0.5f;
 				this.pos_add *= 0.7f;
 				this.scale_add *= 0.6f;
-				white = new Color32(206, 169, 114, byte.MaxValue);
+				color = new Color32(206, 169, 114, byte.MaxValue);
 				this.chip_S = 64;
 				this.chip_E = 69;
 			}
@@ -360,7 +360,7 @@ public class EffectController : MonoBehaviour
 			this.chip_S = (this.chip_E = 20);
 			this.scale_add = new Vector3(-2f, 0f, 0f);
 			this.flag |= EffFlag.USE_MUL_SCL;
-			white = new Color32(byte.MaxValue, 0, 0, 0);
+			color = new Color32(byte.MaxValue, 0, 0, 0);
 			this.lifetime = 1f;
 			this.endtime = 0.4f;
 			this.starttime = 0.2f;
@@ -380,7 +380,7 @@ public class EffectController : MonoBehaviour
 			}
 			else
 			{
-				white = new Color32(byte.MaxValue, 128, 128, 0);
+				color = new Color32(byte.MaxValue, 128, 128, 0);
 				this.chip_S = (this.chip_E = 23);
 			}
 			this.scale_add = new Vector3(1.35f, 0f, 0f);
@@ -464,7 +464,7 @@ public class EffectController : MonoBehaviour
 			rot.z += 225f;
 			this.chip_S = -1;
 			this.mySpriteRenderer.material = Data.ui.material_hutuu;
-			this.mySpriteRenderer.sprite = Data.item_sprites[(int)Data.sd.equip[0]];
+			this.mySpriteRenderer.sprite = Data.item_sprites[Data.sd.equip[0]];
 			break;
 		case EFF_MOVE.HEAVY_THROW:
 			this.flag |= (EffFlag.USE_HITEND | EffFlag.USE_HIT);
@@ -479,7 +479,7 @@ public class EffectController : MonoBehaviour
 			this.alpha = 1f;
 			rot.z = UnityEngine.Random.Range(0f, 360f);
 			this.chip_S = -1;
-			this.mySpriteRenderer.sprite = Data.item_sprites[(int)Data.sd.equip[0]];
+			this.mySpriteRenderer.sprite = Data.item_sprites[Data.sd.equip[0]];
 			break;
 		case EFF_MOVE.SPEAR_THROW:
 			break;
@@ -602,7 +602,7 @@ public class EffectController : MonoBehaviour
 			this.flag |= EffFlag.USE_ATTACTH;
 			this.scale_add = new Vector3(-2f, 0f, 0f);
 			this.flag |= EffFlag.USE_MUL_SCL;
-			white = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0);
+			color = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0);
 			this.lifetime = 1f;
 			this.endtime = 0.4f;
 			this.starttime = 0.2f;
@@ -617,7 +617,7 @@ public class EffectController : MonoBehaviour
 			this.pos_add = new Vector3(UnityEngine.Random.Range(-1.2f, -0.5f), 0f, 0f);
 			this.flag |= EffFlag.USE_ADD_POS;
 			this.pos_add = Quaternion.Euler(0f, 0f, rot.z) * this.pos_add;
-			white = new Color32(220, 210, 170, byte.MaxValue);
+			color = new Color32(220, 210, 170, byte.MaxValue);
 			this.chip_S = 64;
 			this.chip_E = 69;
 			this.lifetime = (this.endtime = UnityEngine.Random.Range(0.8f, 1.2f));
@@ -633,7 +633,7 @@ public class EffectController : MonoBehaviour
 			this.scale_add = new Vector3(0.5f, 0.5f, 0f);
 			this.flag |= EffFlag.USE_ADD_SCL;
 			this.scale_add *= UnityEngine.Random.Range(1.5f, 3f);
-			white = new Color32(220, 210, 170, byte.MaxValue);
+			color = new Color32(220, 210, 170, byte.MaxValue);
 			this.chip_S = 64;
 			this.chip_E = 69;
 			this.lifetime = (this.endtime = 0.3f);
@@ -818,13 +818,13 @@ public class EffectController : MonoBehaviour
 		this.step = EffectController.STEP.MOVE;
 		if (this.starttime == 0f)
 		{
-			white.a = this.alpha;
+			color.a = this.alpha;
 		}
 		else
 		{
-			white.a = 0f;
+			color.a = 0f;
 		}
-		this.mySpriteRenderer.color = white;
+		this.mySpriteRenderer.color = color;
 	}
 
 	public void SetTransform(Transform tr1, Transform tr2)
@@ -848,8 +848,8 @@ public class EffectController : MonoBehaviour
 		this.time += Time.deltaTime;
 		if (this.chip_S != -1)
 		{
-			int num = this.chip_S + (int)(this.time * 30f) % (this.chip_E - this.chip_S + 1);
-			this.mySpriteRenderer.sprite = Data.eff_sprites[num];
+			int frame = this.chip_S + (int)(this.time * 30f) % (this.chip_E - this.chip_S + 1);
+			this.mySpriteRenderer.sprite = Data.eff_sprites[frame];
 		}
 		if (this.FlagC(EffFlag.USE_CHILD))
 		{
@@ -913,68 +913,68 @@ public class EffectController : MonoBehaviour
 			if (this.FlagC(EffFlag.USE_HANSHA))
 			{
 				Vector3 position = base.transform.position;
-				int num2 = 1;
-				int num3 = 1;
+				int signX = 1;
+				int signY = 1;
 				if (position.y > Data.STAGE_UP - 0.2f)
 				{
-					num3 = -1;
+					signY = -1;
 					position.y = Data.STAGE_UP - 0.2f;
 				}
 				if (position.y < Data.STAGE_DOWN + 0.2f)
 				{
-					num3 = -1;
+					signY = -1;
 					position.y = Data.STAGE_DOWN + 0.2f;
 				}
 				if (position.x > Data.STAGE_RIGHT - 0.2f)
 				{
-					num2 = -1;
+					signX = -1;
 					position.x = Data.STAGE_RIGHT - 0.2f;
 				}
 				if (position.x < Data.STAGE_LEFT + 0.2f)
 				{
-					num2 = -1;
+					signX = -1;
 					position.x = Data.STAGE_LEFT + 0.2f;
 				}
-				if (num2 == -1 || num3 == -1)
+				if (signX == -1 || signY == -1)
 				{
-					Vector2 vector = this.pos_add;
-					vector.x *= (float)num2;
-					vector.y *= (float)num3;
-					this.pos_add = vector;
+					Vector2 velocity = this.pos_add;
+					velocity.x *= signX;
+					velocity.y *= signY;
+					this.pos_add = velocity;
 					base.transform.position = position;
 				}
 			}
 			if (this.movetype == EFF_MOVE.NORMAL3 && this.FlagC(EffFlag.USE_CHILD))
 			{
-				Vector3 position2 = base.transform.position;
-				bool flag = false;
-				if (position2.y > Data.STAGE_UP - 0.2f)
+				Vector3 position = base.transform.position;
+				bool hitEdge = false;
+				if (position.y > Data.STAGE_UP - 0.2f)
 				{
-					flag = true;
-					position2.y = Data.STAGE_UP - 0.2f;
+					hitEdge = true;
+					position.y = Data.STAGE_UP - 0.2f;
 				}
-				if (position2.y < Data.STAGE_DOWN + 0.2f)
+				if (position.y < Data.STAGE_DOWN + 0.2f)
 				{
-					flag = true;
-					position2.y = Data.STAGE_DOWN + 0.2f;
+					hitEdge = true;
+					position.y = Data.STAGE_DOWN + 0.2f;
 				}
-				if (position2.x > Data.STAGE_RIGHT - 0.2f)
+				if (position.x > Data.STAGE_RIGHT - 0.2f)
 				{
-					flag = true;
-					position2.x = Data.STAGE_RIGHT - 0.2f;
+					hitEdge = true;
+					position.x = Data.STAGE_RIGHT - 0.2f;
 				}
-				if (position2.x < Data.STAGE_LEFT + 0.2f)
+				if (position.x < Data.STAGE_LEFT + 0.2f)
 				{
-					flag = true;
-					position2.x = Data.STAGE_LEFT + 0.2f;
+					hitEdge = true;
+					position.x = Data.STAGE_LEFT + 0.2f;
 				}
-				if (flag)
+				if (hitEdge)
 				{
 					this.pos_add = Vector3.zero;
 					this.time = this.lifetime - this.endtime;
 					Data.PlayEffectCld(this);
 					this.flag &= ~EffFlag.USE_CHILD;
-					base.transform.position = position2;
+					base.transform.position = position;
 				}
 			}
 			if (this.FlagC(EffFlag.USE_ATTACTH) && Data.Enemy[this.useID] && Data.Enemy[this.useID].gameObject)
@@ -984,32 +984,31 @@ public class EffectController : MonoBehaviour
 			if (this.movetype == EFF_MOVE.GOLD_GET || this.movetype == EFF_MOVE.GEM_GET)
 			{
 				this.target_pos = Camera.main.transform.position + new Vector3((this.movetype == EFF_MOVE.GEM_GET) ? -1.6f : 1.6f, 3.6f, 0f) * (Camera.main.transform.position.z / -4f);
-				Vector3 vector2 = this.target_pos - base.transform.position;
-				vector2.z = 0f;
-				float magnitude = vector2.magnitude;
-				this.pos_add = vector2.normalized * (4f * magnitude * this.time + 1f);
+				Vector3 toTarget = this.target_pos - base.transform.position;
+				toTarget.z = 0f;
+				float distance = toTarget.magnitude;
+				this.pos_add = toTarget.normalized * (4f * distance * this.time + 1f);
 			}
 			if (this.FlagC(EffFlag.USE_TARGET))
 			{
 				if (this.chip_S != -1)
 				{
-					Vector3 vector3 = this.target_pos - base.transform.position;
-					float num4 = Mathf.Atan2(vector3.y, vector3.x) * 57.29578f;
-					float z = Mathf.LerpAngle(base.transform.eulerAngles.z, num4, 5f * Time.deltaTime * 5f * this.time);
-					base.transform.eulerAngles = new Vector3(0f, 0f, z);
-					this.pos_add = Quaternion.Euler(0f, 0f, z) * new Vector3(this.pos_add.magnitude, 0f, 0f);
-					if (vector3.sqrMagnitude < 1f)
+					Vector3 toTarget = this.target_pos - base.transform.position;
+					float targetAngle = Mathf.Atan2(toTarget.y, toTarget.x) * Mathf.Rad2Deg;
+					float angle = Mathf.LerpAngle(base.transform.eulerAngles.z, targetAngle, 5f * Time.deltaTime * 5f * this.time);
+					base.transform.eulerAngles = new Vector3(0f, 0f, angle);
+					this.pos_add = Quaternion.Euler(0f, 0f, angle) * new Vector3(this.pos_add.magnitude, 0f, 0f);
+					if (toTarget.sqrMagnitude < 1f)
 					{
 						this.flag &= ~EffFlag.USE_TARGET;
 					}
 				}
 				else if (this.time > 0.3f)
 				{
-					Vector3 vector4 = this.target_pos - base.transform.position;
-					float num5 = Mathf.Atan2(vector4.y, vector4.x) * 57.29578f;
-					float z2 = num5;
-					base.transform.eulerAngles = new Vector3(0f, 0f, z2 + 225f);
-					this.pos_add = Quaternion.Euler(0f, 0f, z2) * new Vector3(this.pos_add.magnitude, 0f, 0f) * 2f;
+					Vector3 toTarget = this.target_pos - base.transform.position;
+					float angle = Mathf.Atan2(toTarget.y, toTarget.x) * Mathf.Rad2Deg;
+					base.transform.eulerAngles = new Vector3(0f, 0f, angle + 225f);
+					this.pos_add = Quaternion.Euler(0f, 0f, angle) * new Vector3(this.pos_add.magnitude, 0f, 0f) * 2f;
 					this.flag &= ~EffFlag.USE_TARGET;
 				}
 			}
@@ -1020,22 +1019,22 @@ public class EffectController : MonoBehaviour
 					if (this.FlagC(EffFlag.USE_HIT))
 					{
 						this.target_pos = Data.PlayerTarget;
-						float num6 = 0.1f + base.transform.lossyScale.x * 0.35f;
+						float hitRadius = 0.1f + base.transform.lossyScale.x * 0.35f;
 						if (this.chip_S == -1)
 						{
-							num6 *= 0.3f;
+							hitRadius *= 0.3f;
 						}
 						for (int i = 0; i < Data.nEnemyCountMAX; i++)
 						{
 							if (Data.Enemy[i] != null)
 							{
-								int num7 = Data.Enemy[i].BleakNumMax * this.breakPow / 100 + 10;
-								if (num7 > this.breakNum)
+								int breakLimit = Data.Enemy[i].BleakNumMax * this.breakPow / 100 + 10;
+								if (breakLimit > this.breakNum)
 								{
-									Vector3 vector5 = base.transform.position - Data.Enemy[i].gameObject.transform.position;
-									if (Mathf.Abs(vector5.x) < num6 + Data.Enemy[i].size.x * 0.6f && Mathf.Abs(vector5.y) < num6 + Data.Enemy[i].size.y * 0.6f)
+									Vector3 offset = base.transform.position - Data.Enemy[i].gameObject.transform.position;
+									if (Mathf.Abs(offset.x) < hitRadius + Data.Enemy[i].size.x * 0.6f && Mathf.Abs(offset.y) < hitRadius + Data.Enemy[i].size.y * 0.6f)
 									{
-										this.breakNum += Data.Enemy[i].BlockBreak(base.transform.position, num6, num7 - this.breakNum);
+										this.breakNum += Data.Enemy[i].BlockBreak(base.transform.position, hitRadius, breakLimit - this.breakNum);
 									}
 								}
 							}
@@ -1061,9 +1060,9 @@ public class EffectController : MonoBehaviour
 						}
 						else
 						{
-							float num8 = 0.1f + base.transform.lossyScale.x * 0.35f;
-							Vector3 vector6 = Data.playercontroller.pos - base.transform.position;
-							if (Mathf.Abs(vector6.x) < num8 && Mathf.Abs(vector6.y) < num8 && Mathf.Abs(vector6.z) < 1f && vector6.sqrMagnitude < num8 * num8)
+							float hitRadius = 0.1f + base.transform.lossyScale.x * 0.35f;
+							Vector3 toPlayer = Data.playercontroller.pos - base.transform.position;
+							if (Mathf.Abs(toPlayer.x) < hitRadius && Mathf.Abs(toPlayer.y) < hitRadius && Mathf.Abs(toPlayer.z) < 1f && toPlayer.sqrMagnitude < hitRadius * hitRadius)
 							{
 								if (this.movetype == EFF_MOVE.BORNUS_GARD)
 								{
@@ -1114,9 +1113,9 @@ public class EffectController : MonoBehaviour
 			}
 			if (this.FlagC(EffFlag.USE_OBJ) && this.time >= this.starttime && this.time < this.lifetime - this.endtime)
 			{
-				float num9 = 0.1f + base.transform.lossyScale.x * 0.4f;
-				Vector3 vector7 = Data.playercontroller.pos - base.transform.position;
-				if (Mathf.Abs(vector7.x) < num9 && Mathf.Abs(vector7.y) < num9 && Mathf.Abs(vector7.z) < 1f)
+				float hitRadius = 0.1f + base.transform.lossyScale.x * 0.4f;
+				Vector3 toPlayer = Data.playercontroller.pos - base.transform.position;
+				if (Mathf.Abs(toPlayer.x) < hitRadius && Mathf.Abs(toPlayer.y) < hitRadius && Mathf.Abs(toPlayer.z) < 1f)
 				{
 					switch (this.movetype)
 					{
@@ -1128,7 +1127,7 @@ public class EffectController : MonoBehaviour
 					case EFF_MOVE.POD_2:
 					case EFF_MOVE.POD_1:
 					{
-						if (Mathf.Abs(vector7.x) > Mathf.Abs(vector7.y))
+						if (Mathf.Abs(toPlayer.x) > Mathf.Abs(toPlayer.y))
 						{
 							Data.playercontroller.isHitX = -1;
 						}
@@ -1136,9 +1135,9 @@ public class EffectController : MonoBehaviour
 						{
 							Data.playercontroller.isHitY = -1;
 						}
-						Vector3 vector8 = (Data.playercontroller.pos - base.transform.position).normalized;
-						vector8.z = 0f;
-						Data.player.transform.position += vector8 * 0.25f;
+						Vector3 pushDir = (Data.playercontroller.pos - base.transform.position).normalized;
+						pushDir.z = 0f;
+						Data.player.transform.position += pushDir * 0.25f;
 						if (this.movetype == EFF_MOVE.SABOTEN)
 						{
 							Data.playercontroller.damage(0);
@@ -1146,7 +1145,7 @@ public class EffectController : MonoBehaviour
 						}
 						if (this.movetype == EFF_MOVE.KINOKO_FIT)
 						{
-							Data.playercontroller.force_vec = vector8.normalized * Data.playercontroller.move_vec.magnitude * 1.25f;
+							Data.playercontroller.force_vec = pushDir.normalized * Data.playercontroller.move_vec.magnitude * 1.25f;
 							Data.playercontroller.move_vec = Data.playercontroller.move_vec * 0.5f;
 						}
 						if (this.movetype == EFF_MOVE.POD_2 || this.movetype == EFF_MOVE.POD_1)
