@@ -38,8 +38,7 @@ public class BlockController : MonoBehaviour
 		float r = mySpriteRenderer.color.r;
 		float g = mySpriteRenderer.color.g;
 		float b = mySpriteRenderer.color.b;
-		float a = mySpriteRenderer.color.a;
-		a = 1.0f;
+		float a = 1.0f;
 		mySpriteRenderer.sprite = Data.sprites[(int)type];
 		transform.localScale = transform.localScale * 0.1f * block_root.BL_size;
 
@@ -61,7 +60,7 @@ public class BlockController : MonoBehaviour
 		{
 			transform.localScale *= 0.5f;
 		}
-		transform.position = pos + new Vector3(x,y)*0.1f*block_root.BL_size;
+		transform.position = pos + new Vector3(x,y)*Data.BLOCK_SIZE*block_root.BL_size;
 		i_pos.x = x;
 		i_pos.y = y;
 
@@ -169,8 +168,7 @@ public class BlockController : MonoBehaviour
 								(block_root.BleakNumMax + Data.item_HitUp <= Data.playercontroller.BleakNum))
 							{
 
-								int sp_num= 100;
-								Data.AddSp(sp_num);
+								Data.AddSp(100);
 								Data.playercontroller.isAttack = false;
 							}
 						}
@@ -214,7 +212,7 @@ public class BlockController : MonoBehaviour
 						if(colorType == 2)
 						{
 							Data.effectroot.PlayEff_Bounsu(Data.playercontroller.pos,423);
-							int st_up = 1 + Data.sd.item[195];
+							int st_up = 1 + Data.sd.item[Data.i_DOT_MP];
 
 							Data.AddMp(st_up);
 							Sound.PlaySe("heal",-1);
@@ -222,7 +220,7 @@ public class BlockController : MonoBehaviour
 						else if(colorType == 3)
 						{
 							Data.effectroot.PlayEff_Bounsu(Data.playercontroller.pos,424);
-							int pw_up = 1 + Data.sd.item[194];
+							int pw_up = 1 + Data.sd.item[Data.i_DOT_HP];
 
 							Data.AddHp(pw_up);
 
@@ -231,7 +229,7 @@ public class BlockController : MonoBehaviour
 						else if(colorType == 4)
 						{
 							Data.effectroot.PlayEff_Bounsu(Data.playercontroller.pos,999);
-							int sp_num = 200 + Data.sd.item[196]*100;
+							int sp_num = 200 + Data.sd.item[Data.i_DOT_POW]*100;
 							Data.AddSp(sp_num);
 
 							Sound.PlaySe("heal",-1);
@@ -327,7 +325,7 @@ public class BlockController : MonoBehaviour
 			Data.playercontroller.damage(0);	
 		
 		}
-		else if((int)type >= (int)Block.TYPE.DAMAGE_04)
+		else if(type >= Block.TYPE.DAMAGE_04)
 		{
 			switch(type)
 			{
@@ -394,7 +392,7 @@ public class BlockController : MonoBehaviour
 				Data.PlayEffectBlockBlack(transform.position,0f,0.3f,mySpriteRenderer.color);
 			}
 
-			if(Random.Range(0,100)<(coin_per + Data.sd.item[205]*2))
+			if(Random.Range(0,100)<(coin_per + Data.sd.item[Data.i_UP_DOT]*2))
 			{
 				type = Block.TYPE.COIN;
 				mySpriteRenderer.sprite = Data.sprites[0];

@@ -69,10 +69,10 @@ public class BlockRoot : MonoBehaviour {
 			lv += Data.sd.etc[0] * 4;
 		}
 
-		int hinshi = 0;
+		int soul = 0;
 		if(ID >= 140){
 			//魔王軍
-			hinshi = ID -140 +373;
+			soul = ID -140 +373;
 		}else{
 			if(UnityEngine.Random.Range(0, 100) == 0){
 				ID = 19;
@@ -87,10 +87,10 @@ public class BlockRoot : MonoBehaviour {
 				ID = 40;
 			}
 			//通常軍
-			hinshi = (ID -  0 + 252);
+			soul = (ID -  0 + 252);
 		}
 		string s1 = ID.ToString();
-		hinshi = Data.sd.item[hinshi];
+		soul = Data.sd.item[soul];
 		float enemy_size = Data.en[ID].SIZE * 1.2f;
 
 		MVNO = UnityEngine.Random.Range(0,100) % Data.en[ID].MV.Length;
@@ -110,7 +110,7 @@ public class BlockRoot : MonoBehaviour {
 		CoinNum = 10 + lv*5 + (int)Mathf.Pow(1 + lv,2f);
 
 		CoinNum *= 2;
-		CoinNum = CoinNum * (20 + Data.sd.item[193]) / 20;
+		CoinNum = CoinNum * (20 + Data.sd.item[Data.i_DOT_GOLD]) / 20;
 		
 		if(Data.eventroot.is_Boss == 2){
 			DamageNum += Data.sd.maxhp/20;
@@ -135,7 +135,7 @@ public class BlockRoot : MonoBehaviour {
 		}
 		BL_size = transform.localScale.x/10f;
 
-		size = new Vector3(tex_w,tex_h,0f) * 0.1f * BL_size * 0.5f;
+		size = new Vector3(tex_w,tex_h,0f) * Data.BLOCK_SIZE * BL_size * 0.5f;
 
 		Vector3 vec = transform.position - size;
 
@@ -223,12 +223,12 @@ public class BlockRoot : MonoBehaviour {
 			BleakNumMax = 20;
 		}
 
-		if(hinshi >= 4) DamageNum = DamageNum*10/15; else if(hinshi >= 1) DamageNum = DamageNum*10/13;
+		if(soul >= 4) DamageNum = DamageNum*10/15; else if(soul >= 1) DamageNum = DamageNum*10/13;
 
-		if(hinshi >= 4) BleakNumMax += BleakNumMax/4+1;
-		else if(hinshi >= 2) BleakNumMax += BleakNumMax/5+1;
+		if(soul >= 4) BleakNumMax += BleakNumMax/4+1;
+		else if(soul >= 2) BleakNumMax += BleakNumMax/5+1;
 
-		if(hinshi >= 3 || UnityEngine.Random.Range(0, 60) < (2+Data.sd.item[207]*2)) RandamWeak(1);
+		if(soul >= 3 || UnityEngine.Random.Range(0, 60) < (2+Data.sd.item[Data.i_UP_WEAK]*2)) RandamWeak(1);
 
 		Debug.Log(Data.en[ID].NAME + " LV:" + lv + " 全■:" + block_num + "\n破壊:"+BleakNumMax + "　Dam:"+DamageNum+ "　金:"+CoinNum);
 	}
@@ -327,8 +327,8 @@ public class BlockRoot : MonoBehaviour {
 	}
 
 	public void BlockBreakLine(int x,int y,int w,int h){
-		Vector2 temp = Data.playercontroller.pos;
-		Vector2 nom2 = temp + (Vector2)Data.playercontroller.move_vec.normalized*2;
+		Vector2 lineStart = Data.playercontroller.pos;
+		Vector2 lineEnd = lineStart + (Vector2)Data.playercontroller.move_vec.normalized*2;
 		for(int _x = 0;_x < tex_w;_x++){
 			for(int _y = 0;_y < tex_h;_y++){
 				if(_x >= 0 && _y >= 0 && _x < 128 && _y < 128)
@@ -336,7 +336,7 @@ public class BlockRoot : MonoBehaviour {
 					//_x は壊す基点なので　コレは除外　同一ブロックの中でeqしてしまうので
 					if(_x != x || _y != y)
 					{
-						if(block[_x,_y] != null && block[_x,_y].step == Block.STEP.WAIT && block[_x,_y].type != Block.TYPE.WAKEPOINT && block[_x,_y].type != Block.TYPE.NOBREAK && Data.LineDistance( temp ,nom2,(Vector2)block[_x,_y].gameObject.transform.position) < 1f){
+						if(block[_x,_y] != null && block[_x,_y].step == Block.STEP.WAIT && block[_x,_y].type != Block.TYPE.WAKEPOINT && block[_x,_y].type != Block.TYPE.NOBREAK && Data.LineDistance( lineStart ,lineEnd,(Vector2)block[_x,_y].gameObject.transform.position) < 1f){
 							block[_x,_y].HitBlock(1);
 						}
 					}
@@ -540,8 +540,7 @@ public class BlockRoot : MonoBehaviour {
 	}
 
 	IEnumerator AnimeSet(){
-		float Delay = UnityEngine.Random.Range(0f,2f);
-		yield return new WaitForSeconds(Delay);
+		yield return new WaitForSeconds(UnityEngine.Random.Range(0f,2f));
 
 		switch((EnemyAnime)(Data.en[ID].ANIME%10)){
 		case EnemyAnime.ROLLING:
@@ -615,9 +614,9 @@ public class BlockRoot : MonoBehaviour {
 		effect_time += Time.deltaTime;
 
 		if(isbig != 0 && isHit == 1){
-			float abyss = 0.35f * block_num / block_max_num;
-			if(abyss < 0.3f) abyss = 0.3f;
-			mySpriteRenderer.color = new Color(1,1,1,abyss);
+			float alpha = 0.35f * block_num / block_max_num;
+			if(alpha < 0.3f) alpha = 0.3f;
+			mySpriteRenderer.color = new Color(1,1,1,alpha);
 		}
 
 		//壁チェックで使用するため　バウンドの位置補正用
@@ -695,7 +694,7 @@ public class BlockRoot : MonoBehaviour {
 		}
 
 		bool PlayEff = false;
-		float IntCount = 0;
+		float effectDelay = 0;
 		if(waittime < move_time){
 			switch(enemy_move){
 			//ポヨンポヨンで近づいて行く　ボスが良く使う
@@ -710,7 +709,7 @@ public class BlockRoot : MonoBehaviour {
 						move_step++;
 						time = 0;
 						PlayEff = true;
-						IntCount = movespeed*1.5f;
+						effectDelay = movespeed*1.5f;
 						float targetZ = UnityEngine.Camera.main.gameObject.transform.position.z + 2;
 						if(move_step == Data.en[ID].MV[MVNO].maxtime){
 							iTween.MoveTo(gameObject,iTween.Hash("z",targetZ,"x",findTarget.x,"y",findTarget.y,"time",(0.5f + movespeed),"easetype",iTween.EaseType.easeOutCubic));
@@ -927,9 +926,9 @@ public class BlockRoot : MonoBehaviour {
 						}
 						//影を出す
 						if(isbig != 0){
-							float abyss = 0.35f * block_num / block_max_num;
-							if(abyss < 0.3f) abyss = 0.3f;
-							iTween.ColorTo(myShadow,new Color(0,0,0,abyss), 1f);
+							float alpha = 0.35f * block_num / block_max_num;
+							if(alpha < 0.3f) alpha = 0.3f;
+							iTween.ColorTo(myShadow,new Color(0,0,0,alpha), 1f);
 						}else{
 							iTween.ColorTo(myShadow,new Color(0,0,0,1), 1f);
 						}
@@ -1051,7 +1050,7 @@ public class BlockRoot : MonoBehaviour {
 			float _size = Data.en[ID].MV[MVNO].sub2*0.1f;
 			if(Data.en[ID].MV[MVNO].sub2 == 0) _size = 1;
 
-			StartCoroutine(Data.EffectSet((EFF_MOVE)Data.en[ID].MV[MVNO].e_type,EnemyCount,pos,_dirZ,_size,Data.en[ID].MV[MVNO].e_num,Data.en[ID].MV[MVNO].e_rot * 10f, Data.en[ID].MV[MVNO].e_int * 0.05f,IntCount));
+			StartCoroutine(Data.EffectSet((EFF_MOVE)Data.en[ID].MV[MVNO].e_type,EnemyCount,pos,_dirZ,_size,Data.en[ID].MV[MVNO].e_num,Data.en[ID].MV[MVNO].e_rot * 10f, Data.en[ID].MV[MVNO].e_int * 0.05f,effectDelay));
 
 		}
 
