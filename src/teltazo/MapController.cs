@@ -23,7 +23,7 @@ public class MapController : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-        var f = false;
+        var moved = false;
 
         if (mySpriteRenderer.enabled)
         {
@@ -62,9 +62,9 @@ public class MapController : MonoBehaviour {
                         target_color = new Color(d * 0.9f, d * 0.9f, d * 0.9f);
                     }
                     else
-                    if (Data.GetFlag(x + y * 64) == 1)
+                    if (Data.GetFlag(x + y * Data.MAP_X) == 1)
                     {
-                        if (Data.GetFlag(64 * 64 + x + y * 64) == 1)
+                        if (Data.GetFlag(Data.MAP_SIZE + x + y * Data.MAP_X) == 1)
                         {
                             d = (range - d) * 0.0015f + 0.5f;
                             target_color = new Color(d, d, d);
@@ -90,28 +90,28 @@ public class MapController : MonoBehaviour {
 
         if (x < (Data.camPosX - 5))
         {
-            f = true;
-            x += 11;
+            moved = true;
+            x += Data.MAP_NUM_X;
         }
         if (x > (Data.camPosX + 5))
         {
-            f = true;
-            x -= 11;
+            moved = true;
+            x -= Data.MAP_NUM_X;
         }
         if (y < (-Data.camPosY - 7))
         {
-            f = true;
-            y += 15;
+            moved = true;
+            y += Data.MAP_NUM_Y;
         }
         if (y > (-Data.camPosY + 7))
         {
-            f = true;
-            y -= 15;
+            moved = true;
+            y -= Data.MAP_NUM_Y;
         }   
 
-        if (f)
+        if (moved)
         {
-            transform.position = new Vector3(x * 16, -y * 16);
+            transform.position = new Vector3(x * Data.CHIP_SIZE, -y * Data.CHIP_SIZE);
 
 
             if (layer == 0)
@@ -139,9 +139,9 @@ public class MapController : MonoBehaviour {
                 else
                 {
                     target_color = Color.white;
-                    if (Data.GetFlag(x + y * 64) == 1)
+                    if (Data.GetFlag(x + y * Data.MAP_X) == 1)
                     {
-                        if (Data.GetFlag(64 * 64 + x + y * 64) != 1)
+                        if (Data.GetFlag(Data.MAP_SIZE + x + y * Data.MAP_X) != 1)
                         {
                             target_color = new Color(1.5f, 0.7f, 0.7f);
                         }
@@ -186,7 +186,7 @@ public class MapController : MonoBehaviour {
                 else
                 {
                     target_color = Color.white;
-                    if (Data.GetFlag(x + y * 64) == 1)
+                    if (Data.GetFlag(x + y * Data.MAP_X) == 1)
                     {
                         if(layer == 0)
                         {
@@ -200,7 +200,7 @@ public class MapController : MonoBehaviour {
                         }
 
 
-                        if (Data.GetFlag(64 * 64 + x + y * 64) != 1)
+                        if (Data.GetFlag(Data.MAP_SIZE + x + y * Data.MAP_X) != 1)
                         {
                             target_color = new Color(1.5f, 0.7f, 0.7f);
                         }
@@ -226,7 +226,7 @@ public class MapController : MonoBehaviour {
 
     void CheckNearOpen()
     {
-        var num = 0;
+        var open_weight = 0;
         var range = 2;
         if (layer == 0)
             mapchip = Data.mapdata.layer.Get(x, y) - 1;
@@ -237,12 +237,12 @@ public class MapController : MonoBehaviour {
         {
             for (int j = y - range; j <= y + range; j++)
             {
-                if (i >= 0 && i < 64 &&
-                    j >= 0 && j < 64 &&
-                 Data.GetFlag(i + j * 64) == 1)
+                if (i >= 0 && i < Data.MAP_X &&
+                    j >= 0 && j < Data.MAP_Y &&
+                 Data.GetFlag(i + j * Data.MAP_X) == 1)
                 {
 
-                    num += range + range - (Mathf.Abs(x - i) + Mathf.Abs(y - j));
+                    open_weight += range + range - (Mathf.Abs(x - i) + Mathf.Abs(y - j));
 
 
                 }
@@ -250,7 +250,7 @@ public class MapController : MonoBehaviour {
         }
 
    
-        if (num < 3)
+        if (open_weight < 3)
         {
             mySpriteRenderer.sprite = Data.map_sprites[mapchip + 512];
         }

@@ -101,17 +101,16 @@ public class PlayerController : MonoBehaviour {
 
         if (Data.is_state == STATE.NORMAL)
         {
-            System.DateTime dt = System.DateTime.Now;
-            long l = dt.Ticks;
+            long nowTicks = System.DateTime.Now.Ticks;
 
             if (Data.sd.hp < Data.sd.maxhp)
             {
-                int t = 300 / (Data.sd.item[197] + 1);
-                if ((l - Data.sd.time) / 1000 / 1000 > t)
+                int t = 300 / (Data.sd.item[Data.i_TIME_HP] + 1);
+                if ((nowTicks - Data.sd.time) / 1000 / 1000 > t)
                 {
-                    Data.AddHp((int)((l - Data.sd.time) / 1000 / 1000) / t);
-                    Data.AddMp((int)((l - Data.sd.time) / 1000 / 1000) / t);
-                    Data.sd.time = l;
+                    Data.AddHp((int)((nowTicks - Data.sd.time) / 1000 / 1000) / t);
+                    Data.AddMp((int)((nowTicks - Data.sd.time) / 1000 / 1000) / t);
+                    Data.sd.time = nowTicks;
                 }
             }
             if (Data.sd.move_num >= 30 && Data.is_bonus == 0)
@@ -129,8 +128,8 @@ public class PlayerController : MonoBehaviour {
 		old_pos = pos ;
 
         Vector3 cam = Camera.main.transform.position;
-        Data.camPosX = (int)((cam.x + 8) / 16);
-        Data.camPosY = (int)((cam.y - 8) / 16);
+        Data.camPosX = (int)((cam.x + 8) / Data.CHIP_SIZE);
+        Data.camPosY = (int)((cam.y - 8) / Data.CHIP_SIZE);
         //テスト用処理
         if (time > 0) time -= Time.deltaTime;
 		if (Input.GetKeyDown(KeyCode.Delete)) {
@@ -197,8 +196,8 @@ public class PlayerController : MonoBehaviour {
         if (Data.is_state == STATE.NORMAL)
         {
             move_vec = Vector3.zero;
-            Data.PosX = (int)((pos.x + 8) / 16);
-            Data.PosY = -(int)((pos.y - 8) / 16);
+            Data.PosX = (int)((pos.x + 8) / Data.CHIP_SIZE);
+            Data.PosY = -(int)((pos.y - 8) / Data.CHIP_SIZE);
 
             if (Data.sol.intensity > 0)
             {
@@ -307,7 +306,7 @@ public class PlayerController : MonoBehaviour {
                             Data.ui.SetLR(false);
                             Data.ui.CloseEtcMove();
                             if(Data.is_bonus==2 || Data.is_bonus==3) Data.is_bonus = 0;
-                            if (Data.GetFlag(setX + setY * 64) == 0 || Data.GetFlag(4096 + setX + setY * 64) == 0)
+                            if (Data.GetFlag(setX + setY * Data.MAP_X) == 0 || Data.GetFlag(Data.MAP_SIZE + setX + setY * Data.MAP_X) == 0)
                             {
                                 if (!Data.eventroot.CheckEvent_WalkOk(setX, setY) && Data.sd.hp < Data.sd.maxhp * 0.15f)
                                 {
@@ -336,12 +335,12 @@ public class PlayerController : MonoBehaviour {
                                     Data.PosY = setY;
                                     if (Data.eventroot.CheckEvent())
                                     {
-                                        if (Data.GetFlag(setX + setY * 64) == 0)
+                                        if (Data.GetFlag(setX + setY * Data.MAP_X) == 0)
                                         {
                                             Data.sd.move_num++;
-                                            Data.SetFlag(setX + setY * 64);
+                                            Data.SetFlag(setX + setY * Data.MAP_X);
                                         }
-                                        Data.SetFlag(setX + setY * 64 + 4096);
+                                        Data.SetFlag(setX + setY * Data.MAP_X + Data.MAP_SIZE);
                                     }
                                     else if (Data.is_state == STATE.NORMAL)
                                     {
@@ -419,11 +418,11 @@ public class PlayerController : MonoBehaviour {
                 }
                 else
                 {
-                    if (Data.sd.item[209] > 0 || Data.sd.item[211] > 0)
+                    if (Data.sd.item[Data.i_HP_STR] > 0 || Data.sd.item[Data.i_MHP_STR] > 0)
                     {
                         Data.item_HitUp = 0;
-                        if (Data.sd.item[211] > 0 && Data.sd.maxhp == Data.sd.hp) Data.item_HitUp = (byte)(Data.sd.item[211] * 2);
-                        if (Data.sd.item[209] > 0 && Data.sd.maxhp * 0.3 >= Data.sd.hp) Data.item_HitUp = (byte)(Data.sd.item[209] * 2);
+                        if (Data.sd.item[Data.i_MHP_STR] > 0 && Data.sd.maxhp == Data.sd.hp) Data.item_HitUp = (byte)(Data.sd.item[Data.i_MHP_STR] * 2);
+                        if (Data.sd.item[Data.i_HP_STR] > 0 && Data.sd.maxhp * 0.3 >= Data.sd.hp) Data.item_HitUp = (byte)(Data.sd.item[Data.i_HP_STR] * 2);
                     }
                     else
                     {
@@ -433,24 +432,24 @@ public class PlayerController : MonoBehaviour {
             }
             else
             {
-                if (Data.sd.item[209] > 0 || Data.sd.item[211] > 0)
+                if (Data.sd.item[Data.i_HP_STR] > 0 || Data.sd.item[Data.i_MHP_STR] > 0)
                 {
                     Data.item_HitUp = 0;
-                    if (Data.sd.item[211] > 0 && Data.sd.maxhp == Data.sd.hp) Data.item_HitUp = (byte)(Data.sd.item[211] * 2);
-                    if (Data.sd.item[209] > 0 && Data.sd.maxhp * 0.3 >= Data.sd.hp) Data.item_HitUp = (byte)(Data.sd.item[209] * 2);
+                    if (Data.sd.item[Data.i_MHP_STR] > 0 && Data.sd.maxhp == Data.sd.hp) Data.item_HitUp = (byte)(Data.sd.item[Data.i_MHP_STR] * 2);
+                    if (Data.sd.item[Data.i_HP_STR] > 0 && Data.sd.maxhp * 0.3 >= Data.sd.hp) Data.item_HitUp = (byte)(Data.sd.item[Data.i_HP_STR] * 2);
                 }
                 else
                 {
                     Data.item_HitUp = 0;
                 }
             }
-            Vector2 a1 = Camera.main.ViewportToWorldPoint(new Vector3(0.05f, 0.13f, -Camera.main.transform.position.z));
-            Vector2 a2 = Camera.main.ViewportToWorldPoint(new Vector3(0.95f, 0.82f, -Camera.main.transform.position.z));
+            Vector2 stage_min = Camera.main.ViewportToWorldPoint(new Vector3(0.05f, 0.13f, -Camera.main.transform.position.z));
+            Vector2 stage_max = Camera.main.ViewportToWorldPoint(new Vector3(0.95f, 0.82f, -Camera.main.transform.position.z));
 
-            Data.STAGE_UP = a2.y;
-            Data.STAGE_DOWN = a1.y;
-            Data.STAGE_RIGHT = a2.x;
-            Data.STAGE_LEFT = a1.x;
+            Data.STAGE_UP = stage_max.y;
+            Data.STAGE_DOWN = stage_min.y;
+            Data.STAGE_RIGHT = stage_max.x;
+            Data.STAGE_LEFT = stage_min.x;
             //緊急対応。これでもだめなら、高さ開始点をカメラ上下に合わせて移動。
 
             if (pos.y > Data.STAGE_UP) {
@@ -517,10 +516,10 @@ public class PlayerController : MonoBehaviour {
             if(time<=0f)
             {
 				Vector3 v1 = Input.mousePosition ;
-                float s = Vector3.Magnitude(v1 - mouse_down_pos);
+                float flick_len = Vector3.Magnitude(v1 - mouse_down_pos);
 
-                float dis_max = 999f;
-                int n = 0;
+                float dis_min = 999f;
+                int nearest = 0;
                 for (int i = 0; i < Data.nEnemyCountMAX; i++)
                 {
                     if (Data.Enemy[i] != null)
@@ -529,18 +528,18 @@ public class PlayerController : MonoBehaviour {
                         {
                             len = transform.position - Data.Enemy[i].gameObject.transform.position;
                             float dis = len.sqrMagnitude;
-                            if (dis < dis_max)
+                            if (dis < dis_min)
                             {
-                                dis_max = dis;
-                                n = i;
+                                dis_min = dis;
+                                nearest = i;
                             }
                         }
                     }
                 }
                 float atan;
-                if (dis_max != 999f)
+                if (dis_min != 999f)
                 {
-                    len = Data.Enemy[n].TargetBreak();
+                    len = Data.Enemy[nearest].TargetBreak();
                     len.z = pos.z;
                     Data.PlayerTarget = len;
                     atan = Mathf.Atan2(pos.y - len.y, pos.x - len.x) * (180 / Mathf.PI);
@@ -558,17 +557,17 @@ public class PlayerController : MonoBehaviour {
                         if (smooth_do > 1) smooth_do = 1;
                         move_vec = move_vec * (1 - smooth_do);
                     }
-                    if (s>40f) {
+                    if (flick_len>40f) {
 						float atan1 = Mathf.Atan2 (v1.y - mouse_down_pos.y, v1.x - mouse_down_pos.x) * (180 / Mathf.PI) - 90;
                         // 角度を表示しておく
 						transform.eulerAngles = new Vector3 ( 20, 0, Mathf.LerpAngle ( transform.eulerAngles.z, atan1, 10 * Time.deltaTime) );if(teme_time<=0){ teme_time = 0.03f;
-                            Data.PlayEffectOverLoad(EFF_MOVE.ARROW, 0, pos, atan1, s * 0.035f);
+                            Data.PlayEffectOverLoad(EFF_MOVE.ARROW, 0, pos, atan1, flick_len * 0.035f);
                             }
                         
                     }
 				}
                 //攻撃
-                if (isDown == 3 && s > 40f)
+                if (isDown == 3 && flick_len > 40f)
                 {
                     if (Data.playercontroller.PowUpType == 4)
                     {
@@ -583,7 +582,7 @@ public class PlayerController : MonoBehaviour {
                     BleakNum = 0;
 				}
 				
-                if (s <= 40f && isDown == 3 && skill_time <= 0)
+                if (flick_len <= 40f && isDown == 3 && skill_time <= 0)
                 {
                     byte Skill_Type = Data.csv_item[Data.sd.equip[0]].ETC;
                     int mpCost = 5;
@@ -591,20 +590,20 @@ public class PlayerController : MonoBehaviour {
                     {
                         int SkillLevel = Data.SkillLv(Data.sd.equip[0]) - 1;
                         mpCost = Data.SkillCost(Data.csv_item[Data.sd.equip[0]].ETC);
-                        if (Data.sd.item[212] > 0 && Data.sd.maxhp == Data.sd.hp)
+                        if (Data.sd.item[Data.i_MHP_SKIL] > 0 && Data.sd.maxhp == Data.sd.hp)
                         {
-                            mpCost -= Data.sd.item[212];
+                            mpCost -= Data.sd.item[Data.i_MHP_SKIL];
                             if (mpCost <= 0) mpCost = 1;
                         }
-                        if (dis_max != 999f)
+                        if (dis_min != 999f)
                         {
                             if (mpCost <= Data.sd.mp)
                             {
                                 WeaponRoot.gameObject.transform.localPosition = new Vector3(0.5f, 0.5f, 0.2f);
                                 Data.AddSp(mpCost * 30);
                                 Data.AddMp(-mpCost);
-                                float atan1 = 360;
-                                if (Random.Range(0, 2) == 0) atan1 = -360;
+                                float spin = 360;
+                                if (Random.Range(0, 2) == 0) spin = -360;
                                 switch (Skill_Type)
                                 {
 
@@ -619,7 +618,7 @@ public class PlayerController : MonoBehaviour {
                                         force_vec = (len - pos).normalized * 3;
                                         skill_time = 1;
                                         StartCoroutine(Data.EffectSetPlayer(EFF_MOVE.SWORD_ATTACK, 100, pos, atan, 1, (2 + SkillLevel), (SkillLevel) * 5, 0.07f));
-                                        iTween.RotateAdd(gameObject, iTween.Hash("z", atan1, "time", 1, "isLocal", false));
+                                        iTween.RotateAdd(gameObject, iTween.Hash("z", spin, "time", 1, "isLocal", false));
                                         goto default;
                                     case 12:
                                         skill_time = 0.6f;
@@ -629,7 +628,7 @@ public class PlayerController : MonoBehaviour {
                                         goto default;
                                     case 15:
                                         skill_time = 1;
-                                        iTween.RotateAdd(gameObject, iTween.Hash("z", atan1, "time", 1, "isLocal", false));
+                                        iTween.RotateAdd(gameObject, iTween.Hash("z", spin, "time", 1, "isLocal", false));
                                         StartCoroutine(Data.EffectSetPlayer(EFF_MOVE.HEAVY_ATTACK, 100, pos, atan, 2 - SkillLevel * 0.5f, (2 + SkillLevel), 0, 0.1f));
                                         goto default;
                                     case 16:
@@ -713,7 +712,7 @@ public class PlayerController : MonoBehaviour {
                                         {
                                             iTween.MoveTo(WeaponRoot.gameObject, iTween.Hash("x", 0.5f, "y", 1.5f, "time", 0.3f, "isLocal", true));
                                             iTween.MoveTo(WeaponRoot.gameObject, iTween.Hash("x", 0.5f, "y", 0.5f, "time", 0.3f, "delay", 0.4f, "isLocal", true));
-                                            iTween.RotateAdd(WeaponRoot.gameObject, iTween.Hash("z", atan1 * 2, "time", 0.8f));
+                                            iTween.RotateAdd(WeaponRoot.gameObject, iTween.Hash("z", spin * 2, "time", 0.8f));
                                             
                                         }
                                         else if (Skill_Type >= 30)
@@ -803,7 +802,7 @@ public class PlayerController : MonoBehaviour {
         {
             if (PowUpType == 1 || PowUpType == 4) return;
         }
-        if (Data.sd.item[210] > 0 && Data.sd.maxhp * 0.3 >= Data.sd.hp) damage -= 1 * Data.sd.item[210];
+        if (Data.sd.item[Data.i_HP_SKIL] > 0 && Data.sd.maxhp * 0.3 >= Data.sd.hp) damage -= 1 * Data.sd.item[Data.i_HP_SKIL];
         if (damage <= 0) damage = 1;
         Time.timeScale = 0.5f;
         damage_time = 0.7f;
@@ -836,8 +835,8 @@ public class PlayerController : MonoBehaviour {
     /// </summary>
     public void Equip(int itemID)
     {
-        int type = -1;
-        int itemLv = 0;
+        int type;
+        int equipID = 0;
         
         if (itemID == -1) type = -1;
         else if (itemID < 104) type = 0;
@@ -847,29 +846,29 @@ public class PlayerController : MonoBehaviour {
         if (type == 0 || type == -1)
         {
             if (type != -1) Data.sd.equip[0] = (byte)itemID;
-            itemLv = Data.sd.equip[0];
-            WeaponRoot.sprite = Data.item_sprites[itemLv];
+            equipID = Data.sd.equip[0];
+            WeaponRoot.sprite = Data.item_sprites[equipID];
             move_drag = 1;
-            if (Data.csv_item[itemLv].TYPE == 0)
+            if (Data.csv_item[equipID].TYPE == 0)
             {
                 hit_size = 0.6f;
                 WeaponType = 0;
                 waittime = 0.3f;
             }
-            if (Data.csv_item[itemLv].TYPE == 1)
+            if (Data.csv_item[equipID].TYPE == 1)
             {
                 hit_size = 0.6f;
                 WeaponType = 1;
                 waittime = 0.45f;
             }
-            if (Data.csv_item[itemLv].TYPE == 2)
+            if (Data.csv_item[equipID].TYPE == 2)
             {
                 hit_size = 0.6f;
                 WeaponType = 2;
                 waittime = 0.45f;
                 move_drag = 0.75f;
             }
-            if (Data.csv_item[itemLv].TYPE == 3)
+            if (Data.csv_item[equipID].TYPE == 3)
             {
                 hit_size = 0.6f;
                 WeaponType = 3;
@@ -879,21 +878,21 @@ public class PlayerController : MonoBehaviour {
         if (type == 1 || type == -1)
         {
             if (type != -1) Data.sd.equip[1] = (byte)itemID;
-            itemLv = Data.sd.equip[1];
-            BodyRoot.sprite = Data.item_equip[itemLv];
+            equipID = Data.sd.equip[1];
+            BodyRoot.sprite = Data.item_equip[equipID];
            
         }
         if (type == 2 || type == -1)
         {
             if (type != -1) Data.sd.equip[2] = (byte)itemID;
-            itemLv = Data.sd.equip[2];
-            HeadRoot.sprite = Data.item_equip[itemLv];
+            equipID = Data.sd.equip[2];
+            HeadRoot.sprite = Data.item_equip[equipID];
            
         }
-        Str = Data.sd.str + (Data.csv_item[(int)Data.sd.equip[0]].STR * 10 + Data.csv_item[(int)Data.sd.equip[1]].STR * 10 + Data.csv_item[(int)Data.sd.equip[2]].STR * 10);
-        Def = Data.sd.def + (Data.csv_item[(int)Data.sd.equip[0]].DEF * 5 + Data.csv_item[(int)Data.sd.equip[1]].DEF * 5 + Data.csv_item[(int)Data.sd.equip[2]].DEF * 5);
-        speed = Data.sd.spd + (Data.csv_item[(int)Data.sd.equip[0]].SPD + Data.csv_item[(int)Data.sd.equip[1]].SPD + Data.csv_item[(int)Data.sd.equip[2]].SPD);
+        Str = Data.sd.str + (Data.csv_item[Data.sd.equip[0]].STR * 10 + Data.csv_item[Data.sd.equip[1]].STR * 10 + Data.csv_item[Data.sd.equip[2]].STR * 10);
+        Def = Data.sd.def + (Data.csv_item[Data.sd.equip[0]].DEF * 5 + Data.csv_item[Data.sd.equip[1]].DEF * 5 + Data.csv_item[Data.sd.equip[2]].DEF * 5);
+        speed = Data.sd.spd + (Data.csv_item[Data.sd.equip[0]].SPD + Data.csv_item[Data.sd.equip[1]].SPD + Data.csv_item[Data.sd.equip[2]].SPD);
         speed *= 0.65f;
-        magnet = 1.2f * (1 + Data.sd.item[208] * 0.3f);
+        magnet = 1.2f * (1 + Data.sd.item[Data.i_UP_COIN] * 0.3f);
 	}
 }
