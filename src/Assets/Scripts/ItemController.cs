@@ -72,7 +72,7 @@ public class ItemController : MonoBehaviour
 
 			i_gage.enabled = true;
 		
-			if (item_no < 189)
+			if (item_no < Data.i_STR1)
 			{
 				byte f = 0;
 				for (; v < 5; v++)
@@ -153,7 +153,7 @@ public class ItemController : MonoBehaviour
 		
 		
 		//超越化
-		if (item_no >= 189)
+		if (item_no >= Data.i_STR1)
 		{
 			if (num == 0)
 			{
@@ -212,39 +212,39 @@ public class ItemController : MonoBehaviour
 			
 			i_gage.transform.SetSiblingIndex(1);
 		} else {
-			bool flag = false;
+			bool at_cap = false;
 			
-			if (Data.csv_item [item_no].TYPE == 0 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [217]])
+			if (Data.csv_item [item_no].TYPE == 0 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_WS]])
 			{
-				flag = true;
+				at_cap = true;
 			}
-			if (Data.csv_item [item_no].TYPE == 1 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [218]])
+			if (Data.csv_item [item_no].TYPE == 1 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_WB]])
 			{
-				flag = true;
+				at_cap = true;
 			}
-			if (Data.csv_item [item_no].TYPE == 2 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [219]])
+			if (Data.csv_item [item_no].TYPE == 2 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_WL]])
 			{
-				flag = true;
+				at_cap = true;
 			}
-			if (Data.csv_item [item_no].TYPE == 3 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [220]])
+			if (Data.csv_item [item_no].TYPE == 3 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_WR]])
 			{
-				flag = true;
+				at_cap = true;
 			}
-			if (Data.csv_item [item_no].TYPE == 10 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [221]])
+			if (Data.csv_item [item_no].TYPE == 10 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_A1]])
 			{
-				flag = true;
+				at_cap = true;
 			}
-			if (Data.csv_item [item_no].TYPE == 11 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [222]])
+			if (Data.csv_item [item_no].TYPE == 11 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_A2]])
 			{
-				flag = true;
+				at_cap = true;
 			}
-			if (Data.csv_item [item_no].TYPE == 20 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [223]])
+			if (Data.csv_item [item_no].TYPE == 20 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_H1]])
 			{
-				flag = true;
+				at_cap = true;
 			}
-			if (Data.csv_item [item_no].TYPE == 21 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [224]])
+			if (Data.csv_item [item_no].TYPE == 21 && Data.sd.item [item_no] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_H2]])
 			{
-				flag = true;
+				at_cap = true;
 			}
 
 			if (Data.sd.item [item_no] == 1)
@@ -277,7 +277,7 @@ public class ItemController : MonoBehaviour
 				}
 			}
 
-			if (flag)
+			if (at_cap)
 			{
 				i_gage.fillAmount = 1;
 				i_base.sprite = Data.item_sprites [16];

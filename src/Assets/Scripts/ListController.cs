@@ -10,7 +10,7 @@ public class ListController : MonoBehaviour
 	private Text t_text2;		//テキストが違うように見えてわかりにくいので
 
 	private ItemController item_controller;	//ItemController
-	private Button b_list;		//ButtonController
+	private Button b_list;		//Button
 
 	private int No;				//店ならSHOPDATAの配列位置 タウンイベントならEVENTDATAの配列位置
 	private int Type;			//0 : 店らしい : 1 : イベントらしい 
@@ -121,13 +121,13 @@ public class ListController : MonoBehaviour
 			string messa = Data.csv_ev [No].mess;
 			messa = messa.Replace ("nn","\n");
 			
-			string[] config = messa.Split(new char[] { '\n' });
+			string[] lines = messa.Split(new char[] { '\n' });
 			
-			t_text.text = config[0];
-			if(config.Length >= 2)
+			t_text.text = lines[0];
+			if(lines.Length >= 2)
 			{
 				t_text.text += "\n";
-				t_text2.text = "\n\n" + config[1];
+				t_text2.text = "\n\n" + lines[1];
 				t_text2.fontSize = 18;
 				t_text2.color = new Color (0.7f, 0.7f, 0.7f, 1.0f);
 			} else {
@@ -239,7 +239,7 @@ public class ListController : MonoBehaviour
 			{
 				int num = Data.sd.quest_crystal * 3 + 1;
 				
-				if (num <= (long)Data.sd.crystal_num)
+				if (num <= Data.sd.crystal_num)
 				{
 					//前提条件を満たしていた
 					Type = 3;
@@ -282,27 +282,27 @@ public class ListController : MonoBehaviour
 	public void ShopListButton()
 	{
 		uint gold = CalcGold ();
-		int flower = 1;
+		int buy_limit = 1;
 
 
 		//アイテムだったら買える数を制限する(貴重品があるかどうか)
 		if (Data.csv_item[No].TYPE >= 30)
 		{
-			int nnn = Data.mapdata.layer2_old.Get (Data.PosX, Data.PosY) - 448;
+			int zone = Data.mapdata.layer2_old.Get (Data.PosX, Data.PosY) - 448;
 
 			if(Data.sd.item[No] >= 99)
 			{
-				flower = 0;
+				buy_limit = 0;
 			} else {
 				//貴重品館連かどうか
-				if(Data.GetFlag(8192 + nnn + 100) == 1)
+				if(Data.GetFlag(8192 + zone + 100) == 1)
 				{
 					//貴重品関連だった
-					flower = 4;
+					buy_limit = 4;
 				} else {
 
 					//貴重品関連では無かった
-					flower = 2;
+					buy_limit = 2;
 				}
 			}
 
@@ -311,11 +311,11 @@ public class ListController : MonoBehaviour
 			//アイテムが0だったら1個持てる
 			if (Data.sd.item[No] != 0)
 			{
-				flower = 0;
+				buy_limit = 0;
 			}
 		}
 
-		if (Data.sd.TownShop [TownNo, TownNum] >= flower)
+		if (Data.sd.TownShop [TownNo, TownNum] >= buy_limit)
 		{
 			Data.ui.SetMessage("売り切れです", -1);
 			
@@ -357,7 +357,7 @@ public class ListController : MonoBehaviour
 			
 			if (No == 0)
 			{
-				int item_num =  209 + (int)Data.sd.quest_touha % 8;
+				int item_num =  209 + Data.sd.quest_touha % 8;
 				
 				Data.sd.quest_touha ++;
 				Data.sd.item [item_num] ++;
@@ -370,7 +370,7 @@ public class ListController : MonoBehaviour
 			{
 				Data.sd.quest_lvup ++;
 				
-				int num = (int)Data.sd.quest_lvup;
+				int num = Data.sd.quest_lvup;
 				num = (40 + num * 4 + (int)Mathf.Pow(1 + num,2.4f)) * 20;
 				Data.sd.gold += (uint)num;
 				Data.ui.SetCoin ();
@@ -379,7 +379,7 @@ public class ListController : MonoBehaviour
 
 			} else if (No == 2)
 			{
-				int item_num = 232 - (int)Data.sd.quest_dungeon % 8;
+				int item_num = Data.i_UP_H2 - Data.sd.quest_dungeon % 8;
 				
 				Data.sd.quest_dungeon ++;
 				Data.sd.item[item_num] ++;
@@ -392,7 +392,7 @@ public class ListController : MonoBehaviour
 			{
 				Data.sd.quest_batlle ++;
 				
-				int num = (int)Data.sd.quest_batlle;
+				int num = Data.sd.quest_batlle;
 				num = (15 + num * 4 + (int)Mathf.Pow(1 + num, 2.3f)) * 20;
 				Data.sd.gold += (uint)num;
 				Data.ui.SetCoin ();
@@ -402,7 +402,7 @@ public class ListController : MonoBehaviour
 			} else if (No == 4)
 			{
 				Data.sd.quest_crystal ++;
-				int item_num = 217 + (int)Data.sd.quest_crystal % 8;
+				int item_num = Data.i_LB_WS + Data.sd.quest_crystal % 8;
 				
 				
 				Data.sd.item[item_num] ++;
@@ -448,46 +448,46 @@ public class ListController : MonoBehaviour
 	public void UpdateItem()
 	{
 		uint num = CalcGold ();
-		int flower = 1;
+		int buy_limit = 1;
 
 		//アイテムだったら買える数を制限する(貴重品があるかどうか)
 		if (Data.csv_item[No].TYPE >= 30)
 		{
-			int nnn = Data.mapdata.layer2_old.Get (Data.PosX, Data.PosY) - 448;
+			int zone = Data.mapdata.layer2_old.Get (Data.PosX, Data.PosY) - 448;
 			
 			//貴重品館連かどうか
-			if(Data.GetFlag(8192 + nnn + 100) == 1)
+			if(Data.GetFlag(8192 + zone + 100) == 1)
 			{
 				//貴重品関連だった
-				flower = 4;
+				buy_limit = 4;
 			} else {
 				
 				//貴重品関連では無かった
-				flower = 2;
+				buy_limit = 2;
 			}
 			//99個持っていたら買えない
 			if(Data.sd.item[No] >= 99)
 			{
-				flower = 0;
+				buy_limit = 0;
 			}
 		} else {
 			
 			//アイテムが0だったら1個持てる
 			if (Data.sd.item[No] != 0)
 			{
-				flower = 0;
+				buy_limit = 0;
 			}
 		}
 
 		//売り切れか値段を表す表記
-		if (Data.sd.TownShop[TownNo, TownNum] >= flower)
+		if (Data.sd.TownShop[TownNo, TownNum] >= buy_limit)
 		{
 			t_text2.text = "SouldOut";
 		} else {
 			t_text2.text = num.ToString();
 		}
 		
-		if (Data.sd.TownShop[TownNo, TownNum] >= flower)
+		if (Data.sd.TownShop[TownNo, TownNum] >= buy_limit)
 		{
 			t_text2.color = Color.gray;
 			t_text.color = Color.gray;
@@ -507,53 +507,53 @@ public class ListController : MonoBehaviour
 
 
 		
-		if (Data.sd.TownShop [TownNo, TownNum] < flower && No >= 189)
+		if (Data.sd.TownShop [TownNo, TownNum] < buy_limit && No >= Data.i_STR1)
 		{
 			//下地を作る処理
 			//何個以上買えるか知る
-			int num2 = flower - Data.sd.TownShop[TownNo, TownNum];
+			int remaining = buy_limit - Data.sd.TownShop[TownNo, TownNum];
 			
-			if(num2 == 1)
+			if(remaining == 1)
 			{
 				item_controller.SetBaseSprite(38);
 			}
-			if(num2 == 2)
+			if(remaining == 2)
 			{
 				item_controller.SetBaseSprite(39);
 				
 			}
-			if(num2 == 3)
+			if(remaining == 3)
 			{
 				item_controller.SetBaseSprite(40);
 				
 			}
-			if(num2 == 4)
+			if(remaining == 4)
 			{
 				item_controller.SetBaseSprite(41);
 				
 			}
 			
-			if(num2 == 5)
+			if(remaining == 5)
 			{
 				item_controller.SetBaseSprite(59);
 				
 			}
-			if(num2 == 6)
+			if(remaining == 6)
 			{
 				item_controller.SetBaseSprite(60);
 				
 			}
-			if(num2 == 7)
+			if(remaining == 7)
 			{
 				item_controller.SetBaseSprite(61);
 				
 			}
-			if(num2 == 8)
+			if(remaining == 8)
 			{
 				item_controller.SetBaseSprite(62);
 				
 			}
-			if(num2 == 9)
+			if(remaining == 9)
 			{
 				item_controller.SetBaseSprite(80);				
 			}
@@ -578,9 +578,9 @@ public class ListController : MonoBehaviour
 			}
 			
 			//商人の心得所持で計算
-			if (Data.sd.item [215] > 0)
+			if (Data.sd.item [Data.i_SHOP1] > 0)
 			{
-				num = (uint)((int)num * (100 - (Data.sd.item [215] * 5))) / 100;
+				num = (uint)((int)num * (100 - (Data.sd.item [Data.i_SHOP1] * 5))) / 100;
 			}
 			
 		} else {
@@ -610,9 +610,9 @@ public class ListController : MonoBehaviour
 			}
 			
 			//商人で計算
-			if (Data.sd.item [216] > 0)
+			if (Data.sd.item [Data.i_SHOP2] > 0)
 			{
-				num = (uint)((int)num * (100 - (Data.sd.item [216] * 5))) / 100;
+				num = (uint)((int)num * (100 - (Data.sd.item [Data.i_SHOP2] * 5))) / 100;
 			}
 			
 			//ここから桁欠ける処理
