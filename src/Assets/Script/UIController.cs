@@ -418,46 +418,45 @@ public class UIController : MonoBehaviour
 
 			int i;
 			//表示リストの開始
-			int item_s = 0;
 			int item_e = 64 - 24;
-			int num = 64 + 189;
+			int first_item = 64 + 189;
 			//切り詰め
 
 			if (page == 0) {
-				num = 64 + 125;
+				first_item = Data.i_STR1;
 				item_e = 64 - 16;
 			}
 			if (page == 1) {
-				num = 64 + 189;
+				first_item = 64 + 189;
 				item_e = 64 - 24;
 			}
 			if (page == 2) {
-				num = 64 + 229;
+				first_item = 64 + 229;
 				item_e = 64 - 24;
 			}
 			if (page == 3) {
-				num = 64 + 269;
+				first_item = 64 + 269;
 				item_e = 64 - 24;
 			}
 			if (page == 4) {
-				num += 120;
+				first_item += 120;
 				item_e = 64 - 11;
 			}
 
 			if (page == 0) {
 				for (i = 0; i < 4; i++) {
 					item_list [i].gameObject.SetActive (true);
-					item_list [i].SetItem (233 + i);
+					item_list [i].SetItem (Data.i_HP1 + i);
 				}
 				for (; i < item_e; i++) {
 					item_list [i].gameObject.SetActive (true);
-					item_list [i].SetItem (num + i - 4);
+					item_list [i].SetItem (first_item + i - 4);
 				}
 
 			} else { 
 				for (i = 0; i < item_e; i++) {
 					item_list [i].gameObject.SetActive (true);
-					item_list [i].SetItem (num + i);
+					item_list [i].SetItem (first_item + i);
 				}
 			}
 			for (;i<item_list.Length;i++) {
@@ -473,7 +472,7 @@ public class UIController : MonoBehaviour
 			int setnum = 0;
 			for (int i = 0; i < Data.csv_ev.Length; i++)
 			{
-				if (Data.csv_ev [i].TYPE == (char) 'W' && Data.GetFlag (Data.csv_ev [i].X_CHIP + Data.csv_ev [i].Y_PER * 64) == 1) {
+				if (Data.csv_ev [i].TYPE == 'W' && Data.GetFlag (Data.csv_ev [i].X_CHIP + Data.csv_ev [i].Y_PER * Data.MAP_X) == 1) {
 					//現在地のイベントか
 					if (Data.csv_ev [i].X_CHIP == Data.PosX && Data.csv_ev [i].Y_PER == Data.PosY) {
 						setnum = flagnum;
@@ -498,7 +497,7 @@ public class UIController : MonoBehaviour
 				flagnum = 0;
 				for (int i = 0; i < Data.csv_ev.Length; i++)
 				{
-					if (Data.csv_ev [i].TYPE == (char) 'W' && Data.GetFlag (Data.csv_ev [i].X_CHIP + Data.csv_ev [i].Y_PER * 64) == 1) {
+					if (Data.csv_ev [i].TYPE == 'W' && Data.GetFlag (Data.csv_ev [i].X_CHIP + Data.csv_ev [i].Y_PER * Data.MAP_X) == 1) {
 						if (setnum == flagnum) {
 							Data.PosX = Data.csv_ev [i].X_CHIP;
 							Data.PosY = Data.csv_ev [i].Y_PER;
@@ -512,8 +511,8 @@ public class UIController : MonoBehaviour
 				if (isEvent) {
 					Sound.PlaySe ("clier");
 					Data.sol.intensity = 1.0f;
-					Data.player.transform.position = new Vector3 (Data.PosX * 16, Data.PosY * -16, 0);
-					Camera.main.gameObject.transform.position = new Vector3 (Data.PosX * 16, Data.PosY * -16 + Data.DEF_CAM_Y, -50);
+					Data.player.transform.position = new Vector3 (Data.PosX * Data.CHIP_SIZE, Data.PosY * -Data.CHIP_SIZE, 0);
+					Camera.main.gameObject.transform.position = new Vector3 (Data.PosX * Data.CHIP_SIZE, Data.PosY * -Data.CHIP_SIZE + Data.DEF_CAM_Y, -50);
 				}	
 			} else {
 				Data.ui.SetMessage ("今は作動しない", -1);
@@ -578,17 +577,17 @@ public class UIController : MonoBehaviour
 			MenuNo = 10;
 			domovewin = true;
 			SetMessage ("アイテムを買うことができます", -3);
-			int num = Data.eventroot.GetTownEvent (0);
+			int town_ev = Data.eventroot.GetTownEvent (0);
 			listnum = 0;
-			if (num != -1) {
-				for (int i = 0; i < Data.csv_ev [num].OBJ.Length; i++) {
-					GameObject obj2 = Instantiate (ListPrefab);
-					list_list [listnum] = obj2.GetComponent<ListController> ();
+			if (town_ev != -1) {
+				for (int i = 0; i < Data.csv_ev [town_ev].OBJ.Length; i++) {
+					GameObject entry = Instantiate (ListPrefab);
+					list_list [listnum] = entry.GetComponent<ListController> ();
 					//店情報登録
-					list_list [listnum].SetTown (Data.csv_ev [num].NO, i);
+					list_list [listnum].SetTown (Data.csv_ev [town_ev].NO, i);
 					//武器を表示
-					list_list [listnum].SetList (Data.csv_ev [num].OBJ [i], 0);
-					obj2.transform.SetParent (list_menu.transform, false);
+					list_list [listnum].SetList (Data.csv_ev [town_ev].OBJ [i], 0);
+					entry.transform.SetParent (list_menu.transform, false);
 					listnum += 1;
 				}
 				list_base.SetActive (true);
@@ -643,12 +642,12 @@ public class UIController : MonoBehaviour
 			int i;
 			for (i = 0; i < Data.csv_ev.Length; i++) {
 				if (Data.eventroot.GetTalkEvent (i)) {
-					GameObject obj2 = Instantiate (ListPrefab);
-					list_list [listnum] = obj2.GetComponent<ListController> ();
+					GameObject entry = Instantiate (ListPrefab);
+					list_list [listnum] = entry.GetComponent<ListController> ();
 					//現状では利用しない
 					list_list [listnum].SetTown (Data.csv_ev [i].NO, listnum);
 					list_list [listnum].SetList (i, 1);
-					obj2.transform.SetParent (list_menu.transform, false);
+					entry.transform.SetParent (list_menu.transform, false);
 					listnum += 1;
 				}
 			}
@@ -662,12 +661,12 @@ public class UIController : MonoBehaviour
 						continue;
 					if (i == 4 && Data.sd.quest_crystal >= 8)
 						continue;
-					GameObject obj2 = Instantiate (ListPrefab);
-					list_list [listnum] = obj2.GetComponent<ListController> ();
+					GameObject entry = Instantiate (ListPrefab);
+					list_list [listnum] = entry.GetComponent<ListController> ();
 					//現状では利用しない
 					list_list [listnum].SetTown (Data.csv_ev [i].NO, listnum);
 					list_list [listnum].SetList (i, 2);
-					obj2.transform.SetParent (list_menu.transform, false);
+					entry.transform.SetParent (list_menu.transform, false);
 					listnum += 1;
 				}	
 			}
@@ -748,28 +747,28 @@ public class UIController : MonoBehaviour
 		bool isOK = false;
 		if (Data.is_shop) {
 			isOK = false;
-			int num0 = Data.eventroot.GetTownEvent (0);
-			if (num0 != -1) {
-				for (int i = 0; i < Data.csv_ev [num0].OBJ.Length; i++) {
+			int town_ev = Data.eventroot.GetTownEvent (0);
+			if (town_ev != -1) {
+				for (int i = 0; i < Data.csv_ev [town_ev].OBJ.Length; i++) {
 					//購入可能数と照会
-					int num = 1;
-					if (Data.csv_item [Data.csv_ev [num0].OBJ [i]].TYPE >= 30) {
+					int buy_limit = 1;
+					if (Data.csv_item [Data.csv_ev [town_ev].OBJ [i]].TYPE >= 30) {
 						//素材アイテムの購入制限はマップ上のイベントから指定する
 						//レアは採掘上ごとに１回の購入制限を設ける
-						int fl = Data.mapdata.layer2_old.Get (Data.PosX, Data.PosY) - 448;
-						if (Data.sd.item [Data.csv_ev [num0].OBJ [i]] >= 99) {
-							num = 0;
-						} else if (Data.GetFlag (8192 + fl + 100) == 1) {
-							num = 4;
+						int zone = Data.mapdata.layer2_old.Get (Data.PosX, Data.PosY) - 448;
+						if (Data.sd.item [Data.csv_ev [town_ev].OBJ [i]] >= 99) {
+							buy_limit = 0;
+						} else if (Data.GetFlag (8192 + zone + 100) == 1) {
+							buy_limit = 4;
 						} else {
-							num = 2;
+							buy_limit = 2;
 						}
 					} else {
-						if (Data.sd.item [Data.csv_ev [num0].OBJ [i]] != 0) {
-							num = 0;
+						if (Data.sd.item [Data.csv_ev [town_ev].OBJ [i]] != 0) {
+							buy_limit = 0;
 						}
 					}
-					if (Data.sd.TownShop [Data.csv_ev [num0].NO, i] < num) {
+					if (Data.sd.TownShop [Data.csv_ev [town_ev].NO, i] < buy_limit) {
 						isOK = true;
 						break;
 					}
@@ -779,25 +778,24 @@ public class UIController : MonoBehaviour
 		}
 
 		isOK = false;
-		int num2 = 0;
-		num2 = 30 + (int)(Mathf.Pow (Data.sd.quest_touha, 1.18f) * 40.0f);
-		if (num2 <= Data.sd.move_num && Data.sd.quest_touha < 24) {
+		int required = 30 + (int)(Mathf.Pow (Data.sd.quest_touha, 1.18f) * 40.0f);
+		if (required <= Data.sd.move_num && Data.sd.quest_touha < 24) {
 			isOK = true;
 		}
-		num2 = (Data.sd.quest_lvup + 1) * 8;
-		if (num2 <= Data.sd.lvup_num && Data.sd.quest_lvup < 24) {
+		required = (Data.sd.quest_lvup + 1) * 8;
+		if (required <= Data.sd.lvup_num && Data.sd.quest_lvup < 24) {
 			isOK = true;
 		}
-		num2 = 1 + Data.sd.quest_dungeon * 2;
-		if (num2 <= Data.sd.dungeon_num && Data.sd.quest_dungeon < 12) {
+		required = 1 + Data.sd.quest_dungeon * 2;
+		if (required <= Data.sd.dungeon_num && Data.sd.quest_dungeon < 12) {
 			isOK = true;
 		}
-		num2 = 5 + (int)(Mathf.Pow (Data.sd.quest_batlle, 1.5f) * 30.0f);
-		if (num2 <= Data.sd.break_num) {
+		required = 5 + (int)(Mathf.Pow (Data.sd.quest_batlle, 1.5f) * 30.0f);
+		if (required <= Data.sd.break_num) {
 			isOK = true;
 		}
-		num2 = (Data.sd.quest_crystal + 1) * 3 - 2;
-		if (num2 <= Data.sd.crystal_num && Data.sd.quest_crystal < 8) {
+		required = (Data.sd.quest_crystal + 1) * 3 - 2;
+		if (required <= Data.sd.crystal_num && Data.sd.quest_crystal < 8) {
 			isOK = true;
 		}
 		ChangeBarImage (isOK);
@@ -977,11 +975,11 @@ public class UIController : MonoBehaviour
 				//アイテム取得
 				for (i = 0; i < 4; i++) {
 					item_list [i].gameObject.SetActive (true);
-					item_list [i].SetItem (233 + i);
+					item_list [i].SetItem (Data.i_HP1 + i);
 				}
 				for (; i < 64 - 16; i++) {
 					item_list [i].gameObject.SetActive (true);
-					item_list [i].SetItem (189 + i - 4);
+					item_list [i].SetItem (Data.i_STR1 + i - 4);
 				}
 				SetMessage ("アイテムを確認します", -3);
 			} else if (number == 4) {
@@ -990,11 +988,11 @@ public class UIController : MonoBehaviour
 				//アイテム取得
 				for (i = 0; i < 4; i++) {
 					item_list [i].gameObject.SetActive (true);
-					item_list [i].SetItem (233 + i);
+					item_list [i].SetItem (Data.i_HP1 + i);
 				}
 				for (; i < 64 - 16; i++) {
 					item_list [i].gameObject.SetActive (true);
-					item_list [i].SetItem (189 + i - 4);
+					item_list [i].SetItem (Data.i_STR1 + i - 4);
 				}
 				SetMessage ("アイテムを確認します", -3);
 			} else if (number == 5) {
@@ -1009,19 +1007,19 @@ public class UIController : MonoBehaviour
 				MenuNo = 11;
 				domovewin = true;
 				listnum = 0;
-				int i1;
+				int ev;
 				int bakx = Data.PosX;
 				int baky = Data.PosY;
 				Data.PosX = 0;
 				Data.PosY = 0;
-				for (i1 = 0; i1 < Data.csv_ev.Length; i1++) {
-					if (Data.eventroot.GetTalkEvent (i1)) {
-						GameObject obj2 = Instantiate (ListPrefab);
-						list_list [listnum] = obj2.GetComponent<ListController> ();
+				for (ev = 0; ev < Data.csv_ev.Length; ev++) {
+					if (Data.eventroot.GetTalkEvent (ev)) {
+						GameObject entry = Instantiate (ListPrefab);
+						list_list [listnum] = entry.GetComponent<ListController> ();
 						//現状では利用しない
-						list_list [listnum].SetTown (Data.csv_ev [i1].NO, listnum);
-						list_list [listnum].SetList (i1, 1);
-						obj2.transform.SetParent (list_menu.transform, false);
+						list_list [listnum].SetTown (Data.csv_ev [ev].NO, listnum);
+						list_list [listnum].SetList (ev, 1);
+						entry.transform.SetParent (list_menu.transform, false);
 						listnum += 1;
 					}
 				}
@@ -1281,8 +1279,7 @@ public class UIController : MonoBehaviour
 	//SPバーを変更
 	public void SetSpBar ()
 	{
-		float v = (float)Data.sd.sp_skill / 10000.0f;
-		SP_Bar.value = v;
+		SP_Bar.value = Data.sd.sp_skill / 10000.0f;
 	}
 
 	//装備画像を変更
@@ -1311,122 +1308,122 @@ public class UIController : MonoBehaviour
 		Data.sd.item [Data.sd.equip [1]] += (byte)(to / 2 + 1);
 		Data.sd.item [Data.sd.equip [2]] += (byte)(to / 2 + 1);
 
-		if (Data.csv_item [(int)Data.sd.equip [0]].TYPE == 0) {
-			UP_WS = (UP_WS + (Data.sd.item [225]) % 2) % 2;
+		if (Data.csv_item [Data.sd.equip [0]].TYPE == 0) {
+			UP_WS = (UP_WS + (Data.sd.item [Data.i_UP_WS]) % 2) % 2;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [0]].TYPE == 1) {
-			UP_WB = (UP_WB + (Data.sd.item [226]) % 2) % 2;
+		if (Data.csv_item [Data.sd.equip [0]].TYPE == 1) {
+			UP_WB = (UP_WB + (Data.sd.item [Data.i_UP_WB]) % 2) % 2;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [0]].TYPE == 2) {
-			UP_WL = (UP_WL + (Data.sd.item [227]) % 2) % 2;
+		if (Data.csv_item [Data.sd.equip [0]].TYPE == 2) {
+			UP_WL = (UP_WL + (Data.sd.item [Data.i_UP_WL]) % 2) % 2;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [0]].TYPE == 3) {
-			UP_WR = (UP_WR + (Data.sd.item [228]) % 2) % 2;
+		if (Data.csv_item [Data.sd.equip [0]].TYPE == 3) {
+			UP_WR = (UP_WR + (Data.sd.item [Data.i_UP_WR]) % 2) % 2;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [1]].TYPE == 10) {
-			UP_A1 = (UP_A1 + (Data.sd.item [229]) % 2) % 2;
+		if (Data.csv_item [Data.sd.equip [1]].TYPE == 10) {
+			UP_A1 = (UP_A1 + (Data.sd.item [Data.i_UP_A1]) % 2) % 2;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [1]].TYPE == 11) {
-			UP_A2 = (UP_A2 + (Data.sd.item [231]) % 2) % 2;
+		if (Data.csv_item [Data.sd.equip [1]].TYPE == 11) {
+			UP_A2 = (UP_A2 + (Data.sd.item [Data.i_UP_A2]) % 2) % 2;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [2]].TYPE == 20) {
-			UP_H1 = (UP_H1 + (Data.sd.item [230]) % 2) % 2;
+		if (Data.csv_item [Data.sd.equip [2]].TYPE == 20) {
+			UP_H1 = (UP_H1 + (Data.sd.item [Data.i_UP_H1]) % 2) % 2;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [2]].TYPE == 21) {
-			UP_H2 = (UP_H2 + (Data.sd.item [232]) % 2) % 2;
+		if (Data.csv_item [Data.sd.equip [2]].TYPE == 21) {
+			UP_H2 = (UP_H2 + (Data.sd.item [Data.i_UP_H2]) % 2) % 2;
 		}
 
 		//武器取得量調整
-		if (Data.csv_item [(int)Data.sd.equip [0]].TYPE == 0) {
-			Data.sd.item [(int)Data.sd.equip [0]] += (byte)((Data.sd.item [225] / 2) + UP_WS);
+		if (Data.csv_item [Data.sd.equip [0]].TYPE == 0) {
+			Data.sd.item [Data.sd.equip [0]] += (byte)((Data.sd.item [Data.i_UP_WS] / 2) + UP_WS);
 		}
-		if (Data.csv_item [(int)Data.sd.equip [0]].TYPE == 1) {
-			Data.sd.item [(int)Data.sd.equip [0]] += (byte)((Data.sd.item [226] / 2) + UP_WB);
+		if (Data.csv_item [Data.sd.equip [0]].TYPE == 1) {
+			Data.sd.item [Data.sd.equip [0]] += (byte)((Data.sd.item [Data.i_UP_WB] / 2) + UP_WB);
 		}
-		if (Data.csv_item [(int)Data.sd.equip [0]].TYPE == 2) {
-			Data.sd.item [(int)Data.sd.equip [0]] += (byte)((Data.sd.item [227] / 2) + UP_WL);
+		if (Data.csv_item [Data.sd.equip [0]].TYPE == 2) {
+			Data.sd.item [Data.sd.equip [0]] += (byte)((Data.sd.item [Data.i_UP_WL] / 2) + UP_WL);
 		}
-		if (Data.csv_item [(int)Data.sd.equip [0]].TYPE == 3) {
-			Data.sd.item [(int)Data.sd.equip [0]] += (byte)((Data.sd.item [228] / 2) + UP_WR);
+		if (Data.csv_item [Data.sd.equip [0]].TYPE == 3) {
+			Data.sd.item [Data.sd.equip [0]] += (byte)((Data.sd.item [Data.i_UP_WR] / 2) + UP_WR);
 		}
-		if (Data.csv_item [(int)Data.sd.equip [1]].TYPE == 10) {
-			Data.sd.item [(int)Data.sd.equip [1]] += (byte)((Data.sd.item [229] / 2) + UP_A1);
+		if (Data.csv_item [Data.sd.equip [1]].TYPE == 10) {
+			Data.sd.item [Data.sd.equip [1]] += (byte)((Data.sd.item [Data.i_UP_A1] / 2) + UP_A1);
 		}
-		if (Data.csv_item [(int)Data.sd.equip [1]].TYPE == 11) {
-			Data.sd.item [(int)Data.sd.equip [1]] += (byte)((Data.sd.item [231] / 2) + UP_A2);
+		if (Data.csv_item [Data.sd.equip [1]].TYPE == 11) {
+			Data.sd.item [Data.sd.equip [1]] += (byte)((Data.sd.item [Data.i_UP_A2] / 2) + UP_A2);
 		}
-		if (Data.csv_item [(int)Data.sd.equip [2]].TYPE == 20) {
-			Data.sd.item [(int)Data.sd.equip [2]] += (byte)((Data.sd.item [230] / 2) + UP_H1);
+		if (Data.csv_item [Data.sd.equip [2]].TYPE == 20) {
+			Data.sd.item [Data.sd.equip [2]] += (byte)((Data.sd.item [Data.i_UP_H1] / 2) + UP_H1);
 		}
-		if (Data.csv_item [(int)Data.sd.equip [2]].TYPE == 21) {
-			Data.sd.item [(int)Data.sd.equip [2]] += (byte)((Data.sd.item [232] / 2) + UP_H2);
+		if (Data.csv_item [Data.sd.equip [2]].TYPE == 21) {
+			Data.sd.item [Data.sd.equip [2]] += (byte)((Data.sd.item [Data.i_UP_H2] / 2) + UP_H2);
 		}
 
 		//クールダウン懸念に向けて
 		for (int i = 0; i < 3; i++) {
-			if (Data.sd.item [(int)Data.sd.equip [i]] >= Data.EQ_EXP2 [Data.e0 [i]]) {
-				Data.sd.item [(int)Data.sd.equip [i]] = Data.EQ_EXP2 [Data.e0 [i]];
+			if (Data.sd.item [Data.sd.equip [i]] >= Data.EQ_EXP2 [Data.e0 [i]]) {
+				Data.sd.item [Data.sd.equip [i]] = Data.EQ_EXP2 [Data.e0 [i]];
 				Data.e0 [i] = 100;
 			}
 		}
 		//NOイベント
-		if (Data.csv_item [(int)Data.sd.equip [0]].TYPE == 0 && Data.sd.item [(int)Data.sd.equip [0]] >= Data.EQ_EXP2 [1 + Data.sd.item [217]]) {
-			Data.sd.item [(int)Data.sd.equip [0]] = Data.EQ_EXP2 [1 + Data.sd.item [217]];
+		if (Data.csv_item [Data.sd.equip [0]].TYPE == 0 && Data.sd.item [Data.sd.equip [0]] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_WS]]) {
+			Data.sd.item [Data.sd.equip [0]] = Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_WS]];
 			if (Data.e0 [0] != 100)
 				Data.e0 [0] = 101;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [0]].TYPE == 1 && Data.sd.item [(int)Data.sd.equip [0]] >= Data.EQ_EXP2 [1 + Data.sd.item [218]]) {
-			Data.sd.item [(int)Data.sd.equip [0]] = Data.EQ_EXP2 [1 + Data.sd.item [218]];
+		if (Data.csv_item [Data.sd.equip [0]].TYPE == 1 && Data.sd.item [Data.sd.equip [0]] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_WB]]) {
+			Data.sd.item [Data.sd.equip [0]] = Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_WB]];
 			if (Data.e0 [0] != 100)
 				Data.e0 [0] = 101;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [0]].TYPE == 2 && Data.sd.item [(int)Data.sd.equip [0]] >= Data.EQ_EXP2 [1 + Data.sd.item [219]]) {
-			Data.sd.item [(int)Data.sd.equip [0]] = Data.EQ_EXP2 [1 + Data.sd.item [219]];
+		if (Data.csv_item [Data.sd.equip [0]].TYPE == 2 && Data.sd.item [Data.sd.equip [0]] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_WL]]) {
+			Data.sd.item [Data.sd.equip [0]] = Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_WL]];
 			if (Data.e0 [0] != 100)
 				Data.e0 [0] = 101;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [0]].TYPE == 3 && Data.sd.item [(int)Data.sd.equip [0]] >= Data.EQ_EXP2 [1 + Data.sd.item [220]]) {
-			Data.sd.item [(int)Data.sd.equip [0]] = Data.EQ_EXP2 [1 + Data.sd.item [220]];
+		if (Data.csv_item [Data.sd.equip [0]].TYPE == 3 && Data.sd.item [Data.sd.equip [0]] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_WR]]) {
+			Data.sd.item [Data.sd.equip [0]] = Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_WR]];
 			if (Data.e0 [0] != 100)
 				Data.e0 [0] = 101;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [1]].TYPE == 10 && Data.sd.item [(int)Data.sd.equip [1]] >= Data.EQ_EXP2 [1 + Data.sd.item [221]]) {
-			Data.sd.item [(int)Data.sd.equip [1]] = Data.EQ_EXP2 [1 + Data.sd.item [221]];
+		if (Data.csv_item [Data.sd.equip [1]].TYPE == 10 && Data.sd.item [Data.sd.equip [1]] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_A1]]) {
+			Data.sd.item [Data.sd.equip [1]] = Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_A1]];
 			if (Data.e0 [1] != 100)
 				Data.e0 [1] = 101;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [1]].TYPE == 11 && Data.sd.item [(int)Data.sd.equip [1]] >= Data.EQ_EXP2 [1 + Data.sd.item [222]]) {
-			Data.sd.item [(int)Data.sd.equip [1]] = Data.EQ_EXP2 [1 + Data.sd.item [222]];
+		if (Data.csv_item [Data.sd.equip [1]].TYPE == 11 && Data.sd.item [Data.sd.equip [1]] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_A2]]) {
+			Data.sd.item [Data.sd.equip [1]] = Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_A2]];
 			if (Data.e0 [1] != 100)
 				Data.e0 [1] = 101;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [2]].TYPE == 20 && Data.sd.item [(int)Data.sd.equip [2]] >= Data.EQ_EXP2 [1 + Data.sd.item [223]]) {
-			Data.sd.item [(int)Data.sd.equip [2]] = Data.EQ_EXP2 [1 + Data.sd.item [223]];
+		if (Data.csv_item [Data.sd.equip [2]].TYPE == 20 && Data.sd.item [Data.sd.equip [2]] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_H1]]) {
+			Data.sd.item [Data.sd.equip [2]] = Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_H1]];
 			if (Data.e0 [2] != 100)
 				Data.e0 [2] = 101;
 		}
-		if (Data.csv_item [(int)Data.sd.equip [2]].TYPE == 21 && Data.sd.item [(int)Data.sd.equip [2]] >= Data.EQ_EXP2 [1 + Data.sd.item [224]]) {
-			Data.sd.item [(int)Data.sd.equip [2]] = Data.EQ_EXP2 [1 + Data.sd.item [224]];
+		if (Data.csv_item [Data.sd.equip [2]].TYPE == 21 && Data.sd.item [Data.sd.equip [2]] >= Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_H2]]) {
+			Data.sd.item [Data.sd.equip [2]] = Data.EQ_EXP2 [1 + Data.sd.item [Data.i_LB_H2]];
 			if (Data.e0 [2] != 100)
 				Data.e0 [2] = 101;
 		}
 		//バーを増やす
 		if (Data.e0 [0] < 100) {
-			item_sword.SetGage (Data.sd.item [(int)Data.sd.equip [0]]);
+			item_sword.SetGage (Data.sd.item [Data.sd.equip [0]]);
 		} else if (Data.e0 [0] == 100) {
 			item_sword.SetGage2 ();
 		} else if (Data.e0 [0] == 101) {
 			item_sword.SetGage3 ();
 		}
 		if (Data.e0 [1] < 100) {
-			item_armor.SetGage (Data.sd.item [(int)Data.sd.equip [1]]);
+			item_armor.SetGage (Data.sd.item [Data.sd.equip [1]]);
 		} else if (Data.e0 [1] == 100) {
 			item_armor.SetGage2 ();
 		} else if (Data.e0 [1] == 101) {
 			item_armor.SetGage3 ();
 		}
 		if (Data.e0 [2] < 100) {
-			item_helm.SetGage (Data.sd.item [(int)Data.sd.equip [2]]);
+			item_helm.SetGage (Data.sd.item [Data.sd.equip [2]]);
 		} else if (Data.e0 [2] == 100) {
 			item_helm.SetGage2 ();
 		} else if (Data.e0 [2] == 101) {
@@ -1558,8 +1555,7 @@ public class UIController : MonoBehaviour
 						meswindow.color = new Color (1.0f, 1.0f, 1.0f, 1.0f - MessageCount);
 					}
 					if (nestFace != Face) {
-						Color f_col = face_image.color;
-						if (f_col.a > 0.0f) {
+						if (face_image.color.a > 0.0f) {
 							face_image.color = new Color (1.0f, 1.0f, 1.0f, 1.0f - MessageCount);
 						}
 					}
@@ -1783,9 +1779,9 @@ public class UIController : MonoBehaviour
 	public void SetStatusWin ()
 	{
 		status_message.gameObject.SetActive (true);
-		int str = Data.sd.str + (Data.csv_item [(int)Data.sd.equip [0]].STR * 10 + Data.csv_item [(int)Data.sd.equip [1]].STR * 10 + Data.csv_item [(int)Data.sd.equip [2]].STR * 10);
-		int def = Data.sd.def + (Data.csv_item [(int)Data.sd.equip [0]].DEF * 5 + Data.csv_item [(int)Data.sd.equip [1]].DEF * 5 + Data.csv_item [(int)Data.sd.equip [2]].DEF * 5);
-		int spd = Data.sd.spd * 5 + (Data.csv_item [(int)Data.sd.equip [0]].SPD * 5 + Data.csv_item [(int)Data.sd.equip [1]].SPD * 5 + Data.csv_item [(int)Data.sd.equip [2]].SPD * 5);
+		int str = Data.sd.str + (Data.csv_item [Data.sd.equip [0]].STR * 10 + Data.csv_item [Data.sd.equip [1]].STR * 10 + Data.csv_item [Data.sd.equip [2]].STR * 10);
+		int def = Data.sd.def + (Data.csv_item [Data.sd.equip [0]].DEF * 5 + Data.csv_item [Data.sd.equip [1]].DEF * 5 + Data.csv_item [Data.sd.equip [2]].DEF * 5);
+		int spd = Data.sd.spd * 5 + (Data.csv_item [Data.sd.equip [0]].SPD * 5 + Data.csv_item [Data.sd.equip [1]].SPD * 5 + Data.csv_item [Data.sd.equip [2]].SPD * 5);
 		string mess = "";
 		mess += "HP :" + Data.sd.hp + "/" + Data.sd.maxhp + "\n";
 		mess += "MP :" + Data.sd.mp + "/" + Data.sd.maxmp + "\n";
